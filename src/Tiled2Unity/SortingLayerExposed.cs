@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Tiled2Unity
+{
+    /// <summary>
+    /// Component with no fields or methods of its own.
+    /// </summary>
+    public class SortingLayerExposed : MonoBehaviour
+    {
+    }
+}
