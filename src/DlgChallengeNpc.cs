@@ -45,7 +45,7 @@ public class DlgChallengeNpc : MonitorBase
 
         // 找到有npc的地区
         GameObject prefab = Resources.Load("dlg/dlgchallengenpcregionitem") as GameObject;
-        RegionInfo.Traversal(delegate(RegionInfo regInfo) { 
+        InfoMgr<RegionInfo>.Traversal(delegate(RegionInfo regInfo) { 
             if(regInfo.listnpc>0){
                 GameObject item = Instantiate(prefab, listRegion.transform) as GameObject;
                 item.name = "region" + regInfo.id;

@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 using DaldeDor;
 
+public delegate void OnDlgConfirmReturn(object param, int response);
+
 /// <summary>
 /// Yes/no dialog; the return callback gets 0 for OK and 1 for cancel, Escape or timeout.
 /// </summary>
@@ -76,14 +78,14 @@ public class DlgConfirm : MonoBehaviour
         }
 	}
 
-	public static DlgConfirm Show(string msg, DelegateObjParam confirmCallback, object param) {
+	public static DlgConfirm Show(string msg, DelegateObjParam confirmCallback, object param = null) {
 		GameObject dlgObj = DlgUtil.ShowDlg("Dlg/DlgConfirm");
 		var dlg = dlgObj.GetComponent<DlgConfirm>();
 		dlg.Init(msg, confirmCallback, param);
 		return dlg;
 	}
 
-	public static DlgConfirm Show(string msg, OnDlgConfirmReturn	confirmCallback, object param) {
+	public static DlgConfirm Show(string msg, OnDlgConfirmReturn	confirmCallback, object param = null) {
 		GameObject dlgObj = DlgUtil.ShowDlg("Dlg/DlgConfirm");
 		var dlg = dlgObj.GetComponent<DlgConfirm>();
 		dlg.Init(msg, confirmCallback, param);

@@ -2,6 +2,8 @@ using UnityEngine;
 using DaldeDor;
 using LitJson;
 
+public delegate void DelegateOnForgetOrNot(int sel, object param);
+
 /// <summary>
 /// Dialog shown when a pet must forget a move to learn skToLearn; it reports the choice through
 /// callback with 1 for forget and 0 for give up.

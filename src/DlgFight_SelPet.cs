@@ -89,7 +89,7 @@ public class DlgFight_SelPet : MonoBehaviour {
 	void Update () {
 	}
 	
-	static public void ChoosePet(DelegateOnChoosePet callback, object callbackParam){
+	static public void ChoosePet(DelegateOnChoosePet callback, object callbackParam = null){
 		GameObject go = DlgUtil.ShowDlg("Dlg/Fight/DlgFight_SelPet");
 		DlgFight_SelPet dlg = go.GetComponent<DlgFight_SelPet>();
 		dlg.callback = callback;

@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 using DaldeDor;
 
+public delegate void InputDlgCallback(object param, string input);
+
 public class DlgInput : MonoBehaviour {
 	public UIButton btnOK;
 	public UIButton btnCancel;
@@ -64,7 +66,7 @@ public class DlgInput : MonoBehaviour {
 		DoCallback();
 	}
 
-	public static DlgInput Show(string msg, InputDlgCallback callback, object callbackParam)
+	public static DlgInput Show(string msg, InputDlgCallback callback, object callbackParam = null)
 	{
 		GameObject go = DlgUtil.ShowDlg ("Dlg/DlgInput", true);
 		DlgInput dlg = go.GetComponent<DlgInput>();

@@ -44,6 +44,10 @@ public class DlgItems : MonitorBase
     public ItemData curItem;
     public PetData curPet;
     public int showForWhat;
+    public static class ShowForWhat
+    {
+        public const int View = 0;
+    }
     int initTab;
     public delegate bool DelegateIntParamReturnBool(int param);
     DelegateIntParamReturnBool visibleTest;
@@ -694,7 +698,7 @@ public class DlgItems : MonitorBase
     /// <summary>
     /// initTab must be a valid index into columns, since Start turns that toggle on.
     /// </summary>
-    static public DlgItems ShowForSelect(DelegateIntParam onSel, DelegateIntParamReturnBool testVisible, int initTab)
+    static public DlgItems ShowForSelect(DelegateIntParam onSel, DelegateIntParamReturnBool testVisible, int initTab = 0)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgItems");
         DlgItems items = go.GetComponent<DlgItems>();

@@ -509,7 +509,7 @@ public class DlgPetMgr : MonitorBase {
     public static void Show() {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgPetMgr", false);
     }
-    public static GameObject ShowForChatAttach(DelegateOnChoosePet callback, object param) {
+    public static GameObject ShowForChatAttach(DelegateOnChoosePet callback, object param = null) {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgPetMgr", false);
         DlgPetMgr dlg = go.GetComponent<DlgPetMgr>();
         dlg.onSelCallback = callback;

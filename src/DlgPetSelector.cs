@@ -371,7 +371,7 @@ public class DlgPetSelector : MonoBehaviour {
 	
 	}
 
-    public static void Show(DelegateOnChoosePet callback, System.Object callbackParam)
+    public static void Show(DelegateOnChoosePet callback, System.Object callbackParam = null)
     {
         GameObject obj = DlgUtil.ShowDlg("Dlg/DlgPetSelector", false);
         JsonData json = new JsonData();

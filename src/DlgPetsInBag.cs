@@ -3,6 +3,13 @@ using LitJson;
 using DaldeDor;
 
 /// <summary>
+/// Values of DlgPetsInBag's showForWhat (PetBtnInBag shows the egg class for 11).
+/// </summary>
+public enum PetQueryType {
+    CanHatch = 11,
+}
+
+/// <summary>
 /// The travelling party: always six slots, and an empty slot gets a null pet.
 /// </summary>
 public class DlgPetsInBag : MonitorBase {

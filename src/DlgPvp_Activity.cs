@@ -36,7 +36,7 @@ public class DlgPvp_Activity : MonitorBase
 		NGUITools.DestroyChildren (list.transform);
 		string firstRes = string.Empty;
 		LitJson.JsonData arrActivity = oneEvent.GetJsonStr ("info");
-		var infoObj = InfoMgr<PvpActivityInfo>.Parse (arrActivity, false);
+		var infoObj = InfoMgr<PvpActivityInfo>.Parse ((string)arrActivity, false);
 		var arr = PvpActivityInfo.GetAllVisible ();
 		//排序
 		arr.Sort ((left, right) => {

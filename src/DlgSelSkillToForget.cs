@@ -2,6 +2,8 @@ using UnityEngine;
 using DaldeDor;
 using LitJson;
 
+public delegate void DelegateReplaceSkill(PetData pet, int skToForget, int skToLearn, object param);
+
 /// <summary>
 /// Dialog that makes the player pick one of a pet's skills to drop so the skill skillIdToLearn can
 /// be learned; the outcome goes back through the DelegateReplaceSkill callback.

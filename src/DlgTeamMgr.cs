@@ -281,7 +281,7 @@ public class DlgTeamMgr : MonoBehaviour {
 
     public void SetPet(PetData pet) {
         curPet = pet;
-        petDetail.SetPet(curPet, focuse:true);
+        petDetail.SetPet(curPet, true);
         RefreshBtnAdd();
         RefreshGoSwap();
     }

@@ -1,6 +1,8 @@
 using UnityEngine;
 using DaldeDor;
 
+public delegate void SelMailDelegate(Mail mail);
+
 public class MailInList : MonoBehaviour
 {
 

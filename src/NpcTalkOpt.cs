@@ -1,6 +1,8 @@
 using UnityEngine;
 using DaldeDor;
 
+public delegate void DelegateOnTalkOptTap(TalkOption opt);
+
 public class NpcTalkOpt : MonoBehaviour {
 
 	public UILabel labOpt;

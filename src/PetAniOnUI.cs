@@ -82,7 +82,8 @@ public class PetAniOnUI : MonoBehaviour
         SetPet(pet.info, pet.sg, pet.sex, fMaxSize);
     }
 
-    public void SetPet(PetInfo pet,int shiny,int sex, float fMaxSize = 120)
+    // Without shiny/sex (handbook) the species' plain form shows: not shiny, no female "_f" atlas.
+    public void SetPet(PetInfo pet,int shiny = 0,int sex = 1, float fMaxSize = 120)
     {
         myPet = pet;
         mySex = sex;

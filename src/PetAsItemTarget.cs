@@ -105,7 +105,7 @@ public class PetAsItemTarget : MonoBehaviour {
 		PetDetail.SetPetState( myPet, sprPetState, labPetState,true );
 	}
 
-	public static PetAsItemTarget CreateOne( GameObject goParent, PetData pet, Vector3 pos, ItemData item,DelegateOnSetUseItemParam callback, bool sel)
+	public static PetAsItemTarget CreateOne( GameObject goParent, PetData pet, Vector3 pos, ItemData item,DelegateOnSetUseItemParam callback = null, bool sel = false)
 	{
 		GameObject	goPrefab = ( Resources.Load("Dlg/Prefab/PetAsItemTarget") as GameObject);
 		GameObject	go = Object.Instantiate(goPrefab) as GameObject;

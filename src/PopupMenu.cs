@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public delegate void PopupMenuCallback(PopupMenuItem item);
+
 public class PopupMenuItem{
 	public int itemId;		//菜单项ID
 	public string menuText;	//菜单显示名

@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using DaldeDor;
 
+public delegate void DelegateSetRoleCard(RoleCard card);
+
 /// <summary>
 /// Keeps callbacks waiting for a player's card by uid and runs them when a RoleCard event for that
 /// uid arrives.

@@ -3,21 +3,6 @@ using LitJson;
 
 namespace DaldeDor
 {
-    internal static class SqlText
-    {
-        /// <summary>
-        /// Backslashes are doubled before quotes are escaped; otherwise the backslash added for a
-        /// quote would be doubled too. Example: it's becomes it\'s, and a\b becomes a\\b. Null is
-        /// returned as is and formats as empty text.
-        /// </summary>
-        public static string Escape(string value)
-        {
-            if (value == null)
-                return value;
-            return value.Replace("\\", "\\\\").Replace("'", "\\'");
-        }
-    }
-
     /// <summary>
     /// dt is the start timestamp and duration uses the same units, so the activity ends at dt +
     /// duration.

@@ -6,6 +6,12 @@ using LitJson;
 // 背包物品的逻辑数据。目前包括 装备 和 宝石 
 namespace DaldeDor
 {
+    // Only Bag is used; it is the default and the first of the 4 container lists.
+    public enum EContainerType
+    {
+        Bag = 0,
+    }
+
     /// <summary>
     /// This is the base row for an item kept in a container. guid is the key in the item table, and
     /// pos is the order within its container.
@@ -68,6 +74,9 @@ namespace DaldeDor
         }
         ///////////////// JsonableData Impl /////////////////////// }
     }
+
+    public delegate void DelegateSaveNewItemToDB<T>(T data);
+    public delegate void DelegateSaveItemToDB<T>(T data);
 
     // 物品管理类，可以用于背包管理，临时物品管理，降魔衣橱管理等
     // 一个物品管理类，包括一个数据库表和一个物品集合

@@ -6,6 +6,16 @@ using LitJson;
 
 namespace DaldeDor
 {
+    // Sent as "t"; the values are chosen (plain order), each below 10 as GetHashCode needs.
+    public enum EntityType
+    {
+        Role,
+        Npc,
+        MapArea,
+        MapObj,
+        FollowPet,
+    }
+
     /// <summary>
     /// Identifies an entity by its type and serial; name is carried along but plays no part in
     /// equality or hashing.
@@ -196,6 +206,14 @@ namespace DaldeDor
         {
             return MapInfo.GetInfo(mapId).GetName();
         }
+    }
+
+    /// <summary>
+    /// Values of EntityMoveData.moveAct: 0 stands or walks.
+    /// </summary>
+    public enum EMoveAct
+    {
+        Stand = 0,
     }
 
     [CustomLuaClass]

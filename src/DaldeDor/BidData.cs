@@ -4,6 +4,12 @@ using LitJson;
 
 namespace DaldeDor
 {
+	// Values of BidData.sts: 0 while the lot is on sale (the market lists only sts 0).
+	public static class BidState
+	{
+		public const int bidding = 0;
+	}
+
 	// [guid,uid,price,t,data,buyer,tax]
 	[SLua.CustomLuaClass]
 	public class BidData : JsonableData, ISqlData

@@ -7,6 +7,14 @@ using SLua;
 
 namespace DaldeDor
 {
+    public delegate void DelegateNoParam();
+    public delegate void DelegateIntParam(int param);
+    public delegate void DelegateObjParam(object param);
+    public delegate void DelegateStrParam(string param);
+    public delegate void DelegateOnChoosePet(PetData pet, object param);
+    public delegate void DelegateOnSetUseItemParam(PetData pet, ItemData item, LitJson.JsonData json);
+    public delegate void TxtTableParser(int line, string[] cols, object param);
+
     [SLua.CustomLuaClass]
     public class CommonFunction
     {

@@ -14,7 +14,7 @@ namespace DaldeDor
 
 		private static MappingTable<string, int> valMap = new MappingTable<string, int>();
 
-		public static int GetVal(string key, int defaultVal)
+		public static int GetVal(string key, int defaultVal = 0)
 		{
 			if (valMap.table.ContainsKey(key))
 				return valMap.table[key];

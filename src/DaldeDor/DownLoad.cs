@@ -120,6 +120,9 @@ namespace DaldeDor
         }
     }
 
+    public delegate void DelegateDownFail(string file);
+    public delegate void DelegateUpdateDone();
+
     public class DownMgr
     {
         bool bFileListInZip = false;
@@ -150,7 +153,8 @@ namespace DaldeDor
 
         //下载器
         Downloader loader = new Downloader();
-        public DownMgr(string fileListName, bool bAllFileInZip)
+        // bAllFileInZip 默认 false：各文件原样下载，不加 .zip、不解压
+        public DownMgr(string fileListName, bool bAllFileInZip = false)
         {
             bZipAllFile = bAllFileInZip;
             if(fileListName.Substring(fileListName.Length - 4,4) == ".zip")

@@ -6,6 +6,17 @@ using SLua;
 
 namespace DaldeDor
 {
+    // Plain order: the values never leave the client.
+    public enum DownErrCode
+    {
+        Invalid,
+        OK,
+        BeginAsyncFail,
+        CancelOrError,
+    }
+
+    public delegate void DownloadResultHandler(DownloadInfo info);
+
     public class DownloadInfo
     {
         public DownErrCode result = DownErrCode.Invalid;

@@ -1,4 +1,3 @@
-using LitMessage;
 using LitJson;
 
 namespace DaldeDor

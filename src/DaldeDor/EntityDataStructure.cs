@@ -6,6 +6,28 @@ using UnityEngine;
 
 namespace DaldeDor
 {
+	/// <summary>
+	/// Terrain value of a map cell (MapInfo.GetZdAt); 0 means none. Vn is n, the number
+	/// CheckReachable switches on.
+	/// </summary>
+	public enum EWalkable
+	{
+		V1 = 1,
+		V2 = 2,
+		V3 = 3,
+		V4 = 4,
+		V5 = 5,
+		V6 = 6,
+		V7 = 7,
+		V8 = 8,
+		V9 = 9,
+		V10 = 10,
+		V11 = 11,
+		V12 = 12,
+		V13 = 13,
+		V14 = 14,
+	}
+
 	[CustomLuaClass]
 	public class EntityBaseData : JsonableData
 	{

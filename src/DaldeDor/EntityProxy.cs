@@ -11,6 +11,8 @@ using SLua;
 //		unity相关的内存，执行效果等只能是view对象
 namespace DaldeDor
 {
+    public delegate void DelegateSendMsgToView(object view, string msg);
+
     /// <summary>
     /// Entity logic stays free of Unity view objects; the view is held only as an opaque object and
     /// reached through messages.

@@ -5,11 +5,25 @@ using SLua;
 namespace DaldeDor
 {
     /// <summary>
+    /// Values of FightAction.action. The code sends 1 (change pet), 2 (use item), 3 (skill) and 4
+    /// (surrender) as bare numbers; FAT_ItemTarget carries another payload, so it takes 5.
+    /// </summary>
+    public enum FightActionType
+    {
+        FAT_ItemTarget = 5,
+    }
+
+    /// <summary>
     /// A fight command; item, pet and skill are read from and written to the json sub-object.
     /// </summary>
     [CustomLuaClass]
     public class FightAction : JsonableData
     {
+        // Fighter states (FighterProxy.myState): the two in which FighterStateInfo shows the round
+        // timer; which one is which is chosen.
+        public const int Wait = 1;
+        public const int Change = 3;
+
         public FightAction()
         {
         }

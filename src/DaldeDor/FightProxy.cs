@@ -8,6 +8,21 @@ using SLua;
 
 namespace DaldeDor
 {
+    // Sent as "tp"; 0 is left to the NPC, which FighterOwner's comment names first.
+    public enum FighterType
+    {
+        role = 1,
+    }
+
+    /// <summary>
+    /// Values of FighterProxy.myState besides FightAction.Wait and Change; fight_close_all takes 4,
+    /// the first value the code gives no other meaning (it compares with 1, 2 and 3).
+    /// </summary>
+    public static class FighterState
+    {
+        public const int fight_close_all = 4;
+    }
+
     public class FighterOwner : Entity
     {
         public FighterType fighterType; //NPC, player

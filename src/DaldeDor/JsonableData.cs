@@ -4,6 +4,12 @@ using LitJson;
 
 namespace DaldeDor
 {
+    public interface JsonableData
+    {
+        JsonData ToJsonData();
+        void FromJsonData(JsonData json);
+    }
+
     public class GenericJsonable<T> where T : JsonableData, new()
     {
         /// <summary>

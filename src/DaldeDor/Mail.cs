@@ -5,6 +5,12 @@ using LitJson;
 
 namespace DaldeDor
 {
+	// Values of Mail.state: new mail is 0; received (attachments taken) is chosen as the next value.
+	public static class MailState
+	{
+		public const int received = 1;
+	}
+
 	/// <summary>
 	/// Attachments live in two forms: the attachItems and attachPets lists, and the JSON string in
 	/// attachment. Only the string is stored, so PackAttachment must run before saving and

@@ -4,6 +4,14 @@ using SLua;
 
 namespace DaldeDor
 {
+    public enum EDir
+    {
+        Up = 0,
+        Right = 1,
+        Down = 2,
+        Left = 3,
+    }
+
     /// <summary>
     /// A grid cell; equality is by value, and the hash code is built from the "x,y" text so it
     /// matches equality.

@@ -6,6 +6,8 @@ using System.Globalization;
 
 namespace DaldeDor
 {
+    public delegate string MapDataLoader(string fileName);
+
     [SLua.CustomLuaClass]
     public class MapInfo : StaticInfo
     {

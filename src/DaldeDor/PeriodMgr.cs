@@ -20,6 +20,8 @@ namespace DaldeDor
 		}
 	}
 
+	public delegate void CrossPeriod(Period period);
+
 	public class PeriodMgr
 	{
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Generic;
 
-using LitMessage;
 using LitJson;
 
 

@@ -3,6 +3,16 @@ using LitJson;
 
 namespace DaldeDor
 {
+    public enum CardSex
+    {
+        CS_NONE = 2,
+    }
+
+    public enum CardSG
+    {
+        CSG_NORMAL = 0,
+    }
+
     //宠物外观数据
     public class PetVisualData : JsonableData
     {

@@ -4,6 +4,8 @@ using LitJson;
 using SLua;
 
 namespace DaldeDor{
+public delegate void DelegatePropChanged(string prop, string val);
+
 /// <summary>
 /// Every value is stored as a string; the typed getters parse it on each call and throw on bad
 /// text.

@@ -3,6 +3,15 @@ using LitJson;
 
 namespace DaldeDor
 {
+	// Sent as "ch". Chosen values; World 0 and Local 1 match DlgChat's tab indexes.
+	public enum EChannel
+	{
+		World = 0,
+		Local = 1,
+		Whisper = 2,
+		GM = 3,
+	}
+
 	public class ProtocolChat : JsonableData
 	{
 		public EChannel channel;	// 不会有系统频道，系统消息也是从现有频道发出来的

@@ -4,6 +4,13 @@ using LitJson;
 using System;
 
 namespace DaldeDor {
+    /// <summary>
+    /// Values of QuestMgr.GetQuestState: -1 not taken, 0 taken (AcceptQuest), a timestamp when done.
+    /// </summary>
+    public static class QuestState {
+        public const int hasGet = 0;
+    }
+
     public class QuestInfo: StaticInfo {
         public string lua = string.Empty;
 

@@ -7,6 +7,32 @@ using UnityEngine.Events;
 
 namespace DaldeDor
 {
+    public interface IRole
+    {
+    }
+
+    /// <summary>
+    /// The server sends these as numbers ("MoveCtrlBy"). Client is 0 so that a role no packet has
+    /// set yet can move; Local is Client, as the joystick and the map buttons need it in plain play.
+    /// </summary>
+    public enum EMoveCtrlBy
+    {
+        Client = 0,
+        Server = 1,
+        ClientScript = 2,
+        Local = Client,
+    }
+
+    public static class MOVECTRLBY
+    {
+        public const EMoveCtrlBy MANUAL = EMoveCtrlBy.Client;
+    }
+
+    public static class MAPROLESTATE
+    {
+        public const int NORMAL = 0;
+    }
+
     [SLua.CustomLuaClass]
     public class RoleProxy : EntityProxy, IRole, ISqlDataOwner
     {

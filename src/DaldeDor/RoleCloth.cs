@@ -2,6 +2,38 @@ using UnityEngine;
 using LitJson;
 
 namespace DaldeDor {
+	/// <summary>
+	/// Index of a role's sprite layer (RoleAni.parts); a higher index draws on top. Wing 3, Cloth 4,
+	/// Hair 5 and WingFront 7 are fixed by RoleAni; the rest are chosen: the effects take 0 and 9,
+	/// the two layers RoleAni keeps animating while the role stands.
+	/// </summary>
+	public enum RolePart {
+		Ride_SE = 0,
+		Ride = 1,
+		Body = 2,
+		Wing = 3,
+		Cloth = 4,
+		Hair = 5,
+		Hat = 6,
+		WingFront = 7,
+		RideFront = 8,
+		Ride_SE_Front = 9,
+	}
+
+	/// <summary>
+	/// Part number of a ClothInfo, the index of ClothInfo.PartNames.
+	/// </summary>
+	public enum EClothPart {
+		Body = 1,
+		Cloth = 2,
+		Wing = 3,
+		Hair = 4,
+		Color = 5,
+		Hat = 6,
+		NameTag = 7,
+		Bubble = 8,
+	}
+
 	public class ColorInfo: StaticInfo {
 		public int r = 0;
 		public int g = 0;

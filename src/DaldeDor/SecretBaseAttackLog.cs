@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using LitJson;
-using LitMessage;
 
 namespace DaldeDor
 {

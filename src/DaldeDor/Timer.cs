@@ -2,6 +2,8 @@ using System;
 
 namespace DaldeDor
 {
+	public delegate void TimerDelegate(int timerId);
+
 	[SLua.CustomLuaClass]
 	public class Timer
 	{

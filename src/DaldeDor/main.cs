@@ -1,6 +1,4 @@
-using Dream.Loading;
 using LitJson;
-using LuaInterface;
 using SLua;
 using System;
 using System.Collections.Generic;
@@ -10,7 +8,6 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityForm;
 
 namespace DaldeDor
 {
@@ -210,6 +207,8 @@ namespace DaldeDor
             return InfoMgr<AttrInfo>.GetInfo(attr);
         }
     }
+
+    public delegate string StaticTableContentLoader(string fileName);
 
     public class StaticTableLoader
     {

@@ -99,6 +99,8 @@ namespace DaldeDor
         }
     };
 
+    public delegate void GridInAreaTravelFunc(int x, int y);
+
     [SLua.CustomLuaClass]
     public class AreaInMap : ObjectInMap {
         public GridPos p1 = new GridPos();

@@ -8,6 +8,29 @@ namespace DaldeDor
     [SLua.CustomLuaClass]
     public class BuffInfo : StaticInfo
     {
+        /// <summary>
+        /// Buff ids 1 to 6 are the stat stages (HasBuff1_6); BUFF_sp is the last.
+        /// </summary>
+        public enum ENUM_BUFF
+        {
+            BUFF_sp = 6,
+        }
+
+        // Values of target_type. Chosen: 0, the default, is left to a buff on one position.
+        public enum TargetType
+        {
+            whole = 1,
+            enemy = 2,
+        }
+
+        /// <summary>
+        /// Weather ids (FightProxy.GetWeather) start at 1.
+        /// </summary>
+        public enum ENUM_WEATHER
+        {
+            BUFF_WEATHER_NONE = 0,
+        }
+
         public int target_type;
         public int inherit;
         public string se;
@@ -150,8 +173,8 @@ namespace DaldeDor
         }
 
         // parse from content
-        // needNameMap: build a name2id map
-        public static bool Parse(string tabContent, bool needNameMap)
+        // needNameMap: build a name2id map (only for tables read by Name2Id / GetInfo(string))
+        public static bool Parse(string tabContent, bool needNameMap = false)
         {
             if (string.IsNullOrEmpty(tabContent))
             {

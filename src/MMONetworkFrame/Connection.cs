@@ -9,6 +9,11 @@ using ICSharpCode.SharpZipLib.GZip;
 
 namespace MMONetworkFrame{
 
+public delegate void Log(string msg);
+public delegate void LogError(string msg);
+public delegate void JsonPacketProcessor(Connection conn, JsonData json);
+public delegate void ConnectionChangeCallback(Connection conn);
+
 /// <summary>
 /// Wire format per packet: 4-byte length in machine byte order, then that many bytes of
 /// gzip-compressed UTF-8 JSON.
