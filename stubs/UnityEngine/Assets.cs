@@ -65,6 +65,7 @@ namespace UnityEngine
     }
 
     // A folder is a bundle: a TextAsset is the file of that name in it; other assets are blank placeholders.
+    // A file (ResMgr checks File.Exists first) is a bundle whose assets are all blank placeholders.
     public class AssetBundle : Object
     {
         internal string m_Folder;
@@ -73,7 +74,7 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!Directory.Exists(path)) return null;
+            if (!Directory.Exists(path) && !File.Exists(path)) return null;
             return new AssetBundle { m_Folder = path, m_Name = Path.GetFileName(path) };
         }
 
@@ -92,7 +93,7 @@ namespace UnityEngine
 
         public T[] LoadAllAssets<T>() where T : Object
         {
-            if (typeof(T) == typeof(TextAsset))
+            if (typeof(T) == typeof(TextAsset) && Directory.Exists(m_Folder))
                 return Directory.GetFiles(m_Folder).Select(f => Resources.LoadText(m_Folder, Path.GetFileName(f)) as T).ToArray();
             return Resources.BlankSheet<T>(m_Name);
         }

@@ -74,7 +74,7 @@ namespace UnityEngine
         // built the same way (a type already on the chain being built is left null; abstract types
         // and interfaces are skipped), unless another component of that type sits on the same object:
         // then it refers to that one. An array or List gets the length that prefabs.txt gives as
-        // "Class.field = N", else 1; a non-empty array keeps its length and gets its null slots filled.
+        // "Class.field = N", else 4 (as many as most scripts index); a non-empty array keeps its length and gets its null slots filled.
         public static void FillSerializedFields(Component c)
         {
             Fill(c, new List<Type> { c.GetType() });
@@ -615,6 +615,8 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, string[]> prefabList;        // path -> class names
         static Dictionary<string, int> arrayLengths;           // "Class.field" -> N
+        static Dictionary<string, string> holders;             // "Class.field" -> the child it sits in
+        static Dictionary<string, string> elementNames;        // "Class.field" -> name of its elements before the index
         static Dictionary<string, Type> classes;
         static int classesFromAssemblies;
 
@@ -623,6 +625,8 @@ namespace UnityEngine
             if (prefabList != null) return;
             prefabList = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
             arrayLengths = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            holders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            elementNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             string file = Path.Combine(resourcesFolder, "prefabs.txt");
             if (!File.Exists(file)) return;
             foreach (string raw in File.ReadAllLines(file))
@@ -630,9 +634,15 @@ namespace UnityEngine
                 string line = raw;
                 int hash = line.IndexOf('#');
                 if (hash >= 0) line = line.Substring(0, hash);
-                int eq = line.IndexOf('='), colon = line.IndexOf(':');
-                if (eq > 0 && int.TryParse(line.Substring(eq + 1).Trim(), out int n))
+                int eq = line.IndexOf('='), colon = line.IndexOf(':'), inside = line.IndexOf(" in ");
+                string[] count = eq > 0 ? line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries) : null;
+                if (count != null && count.Length > 0 && int.TryParse(count[0], out int n))
+                {
                     arrayLengths[line.Substring(0, eq).Trim()] = n;
+                    if (count.Length > 1) elementNames[line.Substring(0, eq).Trim()] = count[1];
+                }
+                else if (inside > 0)
+                    holders[line.Substring(0, inside).Trim()] = line.Substring(inside + 4).Trim();
                 else if (colon > 0)
                     prefabList[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             }
@@ -662,6 +672,13 @@ namespace UnityEngine
             return found;
         }
 
+        // A script by name, else an engine or plug-in component (SpriteRenderer, UIButton).
+        static Type FindComponentType(string name)
+        {
+            return FindClass(name) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name))
+                .FirstOrDefault(x => x != null && typeof(Component).IsAssignableFrom(x));
+        }
+
         // Resources.Load of a prefab: an inactive template carrying the classes prefabs.txt lists for
         // path, else the class named as path's last segment; null when neither.
         internal static GameObject LoadPrefab(string path)
@@ -674,7 +691,7 @@ namespace UnityEngine
             {
                 foreach (string n in names)
                 {
-                    Type t = FindClass(n);
+                    Type t = FindComponentType(n);
                     if (t == null) Debug.LogError("prefabs.txt: no class " + n + " for " + path);
                     else types.Add(t);
                 }
@@ -724,7 +741,7 @@ namespace UnityEngine
                         if (!Object.IsNull(f.GetValue(c) as Object)) continue;
                         Component sibling = Sibling(c, ft);
                         if (sibling != null) f.SetValue(c, sibling);
-                        else if (CanMake(ft, chain)) f.SetValue(c, MakeChild(go, f.Name, ft, chain));
+                        else if (CanMake(ft, chain)) f.SetValue(c, MakeChild(go, f.Name, ft, chain, FieldKey(c, f)));
                     }
                     else if (ft.IsArray && ft.GetArrayRank() == 1 && IsFillable(ft.GetElementType()))
                     {
@@ -733,7 +750,7 @@ namespace UnityEngine
                         Array arr = (Array)f.GetValue(c);
                         if (arr == null || arr.Length == 0) arr = Array.CreateInstance(et, ArrayLength(c, f));
                         for (int i = 0; i < arr.Length; i++)
-                            if (Object.IsNull(arr.GetValue(i) as Object)) arr.SetValue(MakeChild(go, f.Name + i, et, chain), i);
+                            if (Object.IsNull(arr.GetValue(i) as Object)) arr.SetValue(MakeChild(go, ElementName(c, f) + i, et, chain, FieldKey(c, f)), i);
                         f.SetValue(c, arr);
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsFillable(ft.GetGenericArguments()[0]))
@@ -743,7 +760,7 @@ namespace UnityEngine
                         IList list = (IList)f.GetValue(c);
                         if (list == null) list = (IList)Activator.CreateInstance(ft);
                         if (list.Count == 0)
-                            for (int i = 0, n = ArrayLength(c, f); i < n; i++) list.Add(MakeChild(go, f.Name + i, et, chain));
+                            for (int i = 0, n = ArrayLength(c, f); i < n; i++) list.Add(MakeChild(go, ElementName(c, f) + i, et, chain, FieldKey(c, f)));
                         f.SetValue(c, list);
                     }
                 }
@@ -761,22 +778,60 @@ namespace UnityEngine
 
         static int ArrayLength(Component c, FieldInfo f)
         {
-            if (arrayLengths.TryGetValue(c.GetType().Name + "." + f.Name, out int n)) return n;
-            if (arrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out n)) return n;
-            return 1;
+            return arrayLengths.TryGetValue(FieldKey(c, f), out int n) ? n : 4;
         }
 
-        static Object MakeChild(GameObject parent, string name, Type t, List<Type> chain)
+        // An element is named after its field, or as "Class.field = N name" gives, then its index.
+        static string ElementName(Component c, FieldInfo f)
         {
+            return elementNames.TryGetValue(FieldKey(c, f), out string name) ? name : f.Name;
+        }
+
+        // "Class.field" as prefabs.txt names it: the script's own class, else the declaring one.
+        static string FieldKey(Component c, FieldInfo f)
+        {
+            string own = c.GetType().Name + "." + f.Name;
+            if (arrayLengths.ContainsKey(own) || holders.ContainsKey(own) || prefabList.ContainsKey(own)) return own;
+            return f.DeclaringType.Name + "." + f.Name;
+        }
+
+        // The field's child, inside the child that prefabs.txt names with "Class.field in X", and
+        // with the extra components of "Class.field: A B".
+        static Object MakeChild(GameObject parent, string name, Type t, List<Type> chain, string key)
+        {
+            Transform at = parent.m_Transform;
+            if (holders.TryGetValue(key, out string holder))
+            {
+                Transform h = at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == holder);
+                if (h == null)
+                {
+                    GameObject hg = new GameObject(holder);
+                    Attach(hg, at);
+                    h = hg.m_Transform;
+                }
+                at = h;
+            }
             GameObject child = new GameObject(name);
-            Attach(child, parent.m_Transform);
+            Attach(child, at);
+            List<Component> comps = new List<Component>();
+            if (t != typeof(GameObject) && t != typeof(Transform)) comps.Add(AddComponentRaw(child, t));
+            if (prefabList.TryGetValue(key, out string[] extra))
+                foreach (string n in extra)
+                {
+                    Type et = FindComponentType(n);
+                    if (et == null) Debug.LogError("prefabs.txt: no class " + n + " for " + key);
+                    else if (!child.m_Components.Any(x => et.IsInstanceOfType(x))) comps.Add(AddComponentRaw(child, et));
+                }
+            foreach (Component comp in comps)
+            {
+                if (chain.Contains(comp.GetType())) continue;
+                chain.Add(comp.GetType());
+                Fill(comp, chain);
+                chain.RemoveAt(chain.Count - 1);
+            }
             if (t == typeof(GameObject)) return child;
             if (t == typeof(Transform)) return child.m_Transform;
-            Component comp = AddComponentRaw(child, t);
-            chain.Add(t);
-            Fill(comp, chain);
-            chain.RemoveAt(chain.Count - 1);
-            return comp;
+            return comps[0];
         }
 
         internal static void LogTo(bool error, string text)

@@ -1,0 +1,249 @@
+using System;
+using System.Diagnostics;
+using System.Text;
+using DaldeDor;
+using UnityEngine;
+
+namespace Host
+{
+	/// <summary>
+	/// The typed commands of the start, run between frames:
+	/// show | tap &lt;path&gt; [x y] | type &lt;path&gt; &lt;text&gt; | key &lt;KeyCode&gt; | wait &lt;seconds&gt; | quit.
+	/// A path is an object's name (dialogs are named "Dlg/DlgX") followed by '/' and child names.
+	/// </summary>
+	public class Commands
+	{
+		readonly Settings settings;
+		public bool quit;
+
+		public Commands(Settings settings)
+		{
+			this.settings = settings;
+		}
+
+		public void Frame()
+		{
+			StandIn.RunFrame((float)settings.frameTime);
+			quit |= StandIn.quitRequested;
+		}
+
+		/// <summary>Runs frames for the given seconds of real time, so that replies can arrive.</summary>
+		public void Wait(double seconds)
+		{
+			var sw = Stopwatch.StartNew();
+			do
+			{
+				Frame();
+				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(settings.frameTime));
+			}
+			while (sw.Elapsed.TotalSeconds < seconds && !quit);
+		}
+
+		public string Run(string line)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+			string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+			try
+			{
+				switch (parts[0])
+				{
+					case "": return string.Empty;
+					case "show": return Show();
+					case "tap": return Tap(arg);
+					case "tapcell": return TapCell(arg);
+					case "type": return TypeText(arg);
+					case "key":
+						StandIn.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+						Frame();
+						Frame();
+						return string.Empty;
+					case "wait":
+						Wait(Convert.ToDouble(arg));
+						return string.Empty;
+					case "quit":
+						quit = true;
+						return string.Empty;
+					default:
+						return "unknown command: " + parts[0] + "\n";
+				}
+			}
+			catch (Exception e)
+			{
+				return "error: " + e.Message + "\n";
+			}
+		}
+
+		string Tap(string arg)
+		{
+			string[] a = arg.Split(' ');
+			GameObject go = FindPath(a[0]);
+			if (go == null)
+			{
+				return "no object " + a[0] + "\n";
+			}
+			Vector2? pos = null;
+			if (a.Length >= 3)
+			{
+				pos = new Vector2(Convert.ToSingle(a[1]), Convert.ToSingle(a[2]));
+			}
+			bool done = NGUIStandIn.Tap(go, pos);
+			Frame();
+			return done ? string.Empty : "not tappable: " + a[0] + "\n";
+		}
+
+		/// <summary>
+		/// A tap on the map at the screen point of cell x,y: the inverse of MainRoleCtrl.TouchPos2Grid
+		/// (32 pixels a cell, the map root under the role's view moved and scaled).
+		/// </summary>
+		string TapCell(string arg)
+		{
+			string[] a = arg.Split(' ');
+			if (MainRoleCtrl.cs == null || UIMap.cs == null)
+			{
+				return "no map\n";
+			}
+			Transform root = MainRoleCtrl.cs.transform.parent.parent;
+			float x = (Convert.ToInt32(a[0]) * 32 + 16) * root.localScale.x + Screen.width / 2 + root.localPosition.x;
+			float y = root.localPosition.y + Screen.height / 2 - (Convert.ToInt32(a[1]) * 32 + 16) * root.localScale.y;
+			bool done = NGUIStandIn.Tap(UIMap.cs.goContainer, new Vector2(x, y));
+			Frame();
+			return done ? string.Empty : "not tappable: the map\n";
+		}
+
+		string TypeText(string arg)
+		{
+			string[] a = arg.Split(new[] { ' ' }, 2);
+			GameObject go = FindPath(a[0]);
+			if (go == null)
+			{
+				return "no object " + a[0] + "\n";
+			}
+			NGUIStandIn.Type(go, a.Length > 1 ? a[1] : string.Empty);
+			Frame();
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// The longest leading part that names an active object, then child names; "name#k" is the
+		/// k-th of the children with that name, as show prints them.
+		/// </summary>
+		public static GameObject FindPath(string path)
+		{
+			for (int cut = path.Length; cut > 0; cut = path.LastIndexOf('/', cut - 1))
+			{
+				GameObject go = GameObject.Find(path.Substring(0, cut));
+				if (go == null)
+				{
+					continue;
+				}
+				Transform t = go.transform;
+				string rest = cut < path.Length ? path.Substring(cut + 1) : string.Empty;
+				foreach (string part in rest.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] nk = part.Split('#');
+					int k = nk.Length > 1 ? Convert.ToInt32(nk[1]) : 0;
+					Transform found = null;
+					for (int i = 0; i < t.childCount && found == null; ++i)
+					{
+						if (t.GetChild(i).name == nk[0] && k-- == 0)
+						{
+							found = t.GetChild(i);
+						}
+					}
+					if (found == null)
+					{
+						return null;
+					}
+					t = found;
+				}
+				return t.gameObject;
+			}
+			return null;
+		}
+
+		/// <summary>Each open dialog with its labels, inputs, buttons and toggles; then the map.</summary>
+		public static string Show()
+		{
+			var sb = new StringBuilder();
+			foreach (GameObject root in StandIn.Roots)
+			{
+				if (root.name == "DlgUtil")
+				{
+					for (int i = 0; i < root.transform.childCount; ++i)
+					{
+						GameObject dlg = root.transform.GetChild(i).gameObject;
+						if (dlg.activeInHierarchy && dlg.GetComponent<UILabel>() == null)
+						{
+							sb.Append("[").Append(dlg.name).Append("]\n");
+							Widgets(dlg.transform, dlg.name, sb);
+						}
+					}
+				}
+			}
+			WorldProxy world = WorldProxy.instance;
+			if (UIMap.cs != null && UIMap.cs.goContainer.activeInHierarchy)
+			{
+				sb.Append("[map HUD]\n");
+				Widgets(UIMap.cs.transform, UIMap.cs.name, sb);
+			}
+			if (world != null && world.curMap != null && world.mainRole != null)
+			{
+				sb.Append("map ").Append(world.curMap.GetName()).Append(": role ")
+					.Append(world.mainRole.pos.grid.x).Append(",").Append(world.mainRole.pos.grid.y);
+				foreach (GridPos g in world.mainRole.tapMovePath)
+				{
+					sb.Append(g == world.mainRole.tapMovePath[0] ? " walking " : " > ").Append(g.x).Append(",").Append(g.y);
+				}
+				sb.Append("\n");
+			}
+			return sb.ToString();
+		}
+
+		static void Widgets(Transform t, string path, StringBuilder sb)
+		{
+			for (int i = 0; i < t.childCount; ++i)
+			{
+				Transform c = t.GetChild(i);
+				if (!c.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				string p = path + "/" + c.name;
+				int same = 0, before = 0;
+				for (int j = 0; j < t.childCount; ++j)
+				{
+					if (t.GetChild(j).name == c.name)
+					{
+						same++;
+						before += j < i ? 1 : 0;
+					}
+				}
+				if (same > 1)
+				{
+					p += "#" + before;
+				}
+				UIInput input = c.GetComponent<UIInput>();
+				UIToggle toggle = c.GetComponent<UIToggle>();
+				UIButton button = c.GetComponent<UIButton>();
+				UILabel label = c.GetComponent<UILabel>();
+				if (input != null)
+				{
+					sb.Append("  input  ").Append(p).Append(" = \"").Append(input.value).Append("\"\n");
+				}
+				else if (toggle != null)
+				{
+					sb.Append("  toggle ").Append(p).Append(toggle.value ? " [x]\n" : " [ ]\n");
+				}
+				else if (button != null)
+				{
+					sb.Append("  button ").Append(p).Append(button.enabled ? "\n" : " (disabled)\n");
+				}
+				else if (label != null && !string.IsNullOrEmpty(label.text))
+				{
+					sb.Append("  label  ").Append(p).Append(": ").Append(label.text.Replace("\n", " / ")).Append("\n");
+				}
+				Widgets(c, p, sb);
+			}
+		}
+	}
+}
