@@ -73,8 +73,10 @@ namespace Host
 			}
 		}
 
+		// A frame runs before each tap or typed text, so that a dialog just opened has started.
 		string Tap(string arg)
 		{
+			Frame();
 			string[] a = arg.Split(' ');
 			GameObject go = FindPath(a[0]);
 			if (go == null)
@@ -98,6 +100,7 @@ namespace Host
 		string TapCell(string arg)
 		{
 			string[] a = arg.Split(' ');
+			Frame();
 			if (MainRoleCtrl.cs == null || UIMap.cs == null)
 			{
 				return "no map\n";
@@ -112,6 +115,7 @@ namespace Host
 
 		string TypeText(string arg)
 		{
+			Frame();
 			string[] a = arg.Split(new[] { ' ' }, 2);
 			GameObject go = FindPath(a[0]);
 			if (go == null)

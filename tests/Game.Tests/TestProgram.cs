@@ -1,0 +1,112 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using GameServerStandIn;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The program as the README starts it, in this process: the server stand-in on free loopback
+	/// ports, the first scene of host/ with a fresh working folder, and the host's commands.
+	/// </summary>
+	public sealed class TestProgram : IDisposable
+	{
+		public readonly GameServer Server = new GameServer { Log = TextWriter.Null };
+		public readonly Commands Commands;
+		readonly string work = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+		public static string Root(string path)
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "Game.csproj")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			return Path.Combine(dir, path);
+		}
+
+		public TestProgram()
+		{
+			StandIn.Clear();
+			Server.Start(0, 0, Root("data"));
+			var settings = new Settings
+			{
+				baseUrl = "http://127.0.0.1:" + Server.HttpPort,
+				workDir = work,
+				dataDir = Root("data"),
+				resourcesDir = Root("Assets/Resources"),
+				frameTime = 0.02,
+			};
+			FirstScene.Build(settings);
+			Commands = new Commands(settings);
+		}
+
+		/// <summary>Runs the typed commands; fails on an answer that reports a fault.</summary>
+		public void Run(params string[] lines)
+		{
+			foreach (string line in lines)
+			{
+				Assert.Equal(string.Empty, Commands.Run(line));
+			}
+		}
+
+		/// <summary>Runs frames until the screen shows the text; returns the screen.</summary>
+		public string WaitFor(string text, double seconds = 15)
+		{
+			var sw = Stopwatch.StartNew();
+			string screen = Commands.Show();
+			while (!screen.Contains(text) && sw.Elapsed.TotalSeconds < seconds)
+			{
+				Commands.Wait(0.05);
+				screen = Commands.Show();
+			}
+			Assert.Contains(text, screen);
+			return screen;
+		}
+
+		/// <summary>Registers the account, loads the data, enters the game and creates the role.</summary>
+		public void EnterMap(string acc)
+		{
+			WaitFor("Dlg/DlgLogin/btnReg");
+			Run("tap Dlg/DlgLogin/btnReg");
+			WaitFor("Dlg/DlgReg/btnReg");
+			Run("type Dlg/DlgReg/inputName " + acc, "type Dlg/DlgReg/inputPass pass1234",
+				"type Dlg/DlgReg/inputPass2 pass1234", "tap Dlg/DlgReg/togAcceptLicense", "tap Dlg/DlgReg/btnReg");
+			WaitFor("Dlg/DlgEnterGame/btnEnter");
+			Run("tap Dlg/DlgEnterGame/btnEnter");
+			for (int i = 0; i < 10; i++)
+			{
+				WaitFor("Dlg/DlgCreateRoleTalk/btnClose");
+				Run("tap Dlg/DlgCreateRoleTalk/btnClose");
+			}
+			WaitFor("Dlg/DlgCreateRole_SelSex/1");
+			Run("tap Dlg/DlgCreateRole_SelSex/1", "tap Dlg/DlgCreateRole_SelSex/btnOK");
+			WaitFor("Dlg/DlgCreateRole_SelLook/btnOK");
+			Run("type Dlg/DlgCreateRole_SelLook/inputName Hero", "tap Dlg/DlgCreateRole_SelLook/btnOK");
+			for (int i = 0; i < 3; i++)
+			{
+				WaitFor("Dlg/DlgCreateRoleTalk/btnClose");
+				Run("tap Dlg/DlgCreateRoleTalk/btnClose");
+			}
+			WaitFor("map Green Town: role 5,5");
+		}
+
+		public void Dispose()
+		{
+			StandIn.Clear();
+			Server.Stop();
+			try
+			{
+				Directory.Delete(work, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+}
