@@ -69,8 +69,8 @@ namespace Game.Tests
 			return screen;
 		}
 
-		/// <summary>Registers the account, loads the data, enters the game and creates the role.</summary>
-		public void EnterMap(string acc)
+		/// <summary>Registers the account, loads the data and enters the game: the role is to be made.</summary>
+		public void EnterGame(string acc)
 		{
 			WaitFor("Dlg/DlgLogin/btnReg");
 			Run("tap Dlg/DlgLogin/btnReg");
@@ -79,6 +79,12 @@ namespace Game.Tests
 				"type Dlg/DlgReg/inputPass2 pass1234", "tap Dlg/DlgReg/togAcceptLicense", "tap Dlg/DlgReg/btnReg");
 			WaitFor("Dlg/DlgEnterGame/btnEnter");
 			Run("tap Dlg/DlgEnterGame/btnEnter");
+		}
+
+		/// <summary>EnterGame, then the role is created and its map shown.</summary>
+		public void EnterMap(string acc)
+		{
+			EnterGame(acc);
 			for (int i = 0; i < 10; i++)
 			{
 				WaitFor("Dlg/DlgCreateRoleTalk/btnClose");
