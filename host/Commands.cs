@@ -199,6 +199,10 @@ namespace Host
 					sb.Append(g == world.mainRole.tapMovePath[0] ? " walking " : " > ").Append(g.x).Append(",").Append(g.y);
 				}
 				sb.Append("\n");
+				foreach (NpcProxy npc in world.curMap.npcMgr.entities.Values)
+				{
+					sb.Append("npc ").Append(npc.id.name).Append(" at ").Append(npc.pos.grid.x).Append(",").Append(npc.pos.grid.y).Append("\n");
+				}
 			}
 			return sb.ToString();
 		}
