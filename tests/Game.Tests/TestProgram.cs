@@ -69,7 +69,10 @@ namespace Game.Tests
 			return screen;
 		}
 
-		/// <summary>Registers the account, loads the data and enters the game: the role is to be made.</summary>
+		/// <summary>
+		/// Registers the account, loads the data, enters the game and goes through the opening talk
+		/// to the choice of the role's sex.
+		/// </summary>
 		public void EnterGame(string acc)
 		{
 			WaitFor("Dlg/DlgLogin/btnReg");
@@ -79,18 +82,18 @@ namespace Game.Tests
 				"type Dlg/DlgReg/inputPass2 pass1234", "tap Dlg/DlgReg/togAcceptLicense", "tap Dlg/DlgReg/btnReg");
 			WaitFor("Dlg/DlgEnterGame/btnEnter");
 			Run("tap Dlg/DlgEnterGame/btnEnter");
-		}
-
-		/// <summary>EnterGame, then the role is created and its map shown.</summary>
-		public void EnterMap(string acc)
-		{
-			EnterGame(acc);
 			for (int i = 0; i < 10; i++)
 			{
 				WaitFor("Dlg/DlgCreateRoleTalk/btnClose");
 				Run("tap Dlg/DlgCreateRoleTalk/btnClose");
 			}
 			WaitFor("Dlg/DlgCreateRole_SelSex/1");
+		}
+
+		/// <summary>EnterGame, then the role is created and its map shown.</summary>
+		public void EnterMap(string acc)
+		{
+			EnterGame(acc);
 			Run("tap Dlg/DlgCreateRole_SelSex/1", "tap Dlg/DlgCreateRole_SelSex/btnOK");
 			WaitFor("Dlg/DlgCreateRole_SelLook/btnOK");
 			Run("type Dlg/DlgCreateRole_SelLook/inputName Hero", "tap Dlg/DlgCreateRole_SelLook/btnOK");

@@ -22,7 +22,6 @@ namespace Game.Tests
 					Assert.Contains("userData.openid =" + Environment.NewLine, log.ToString());
 
 					program.EnterGame("payer1");
-					program.WaitFor("Dlg/DlgCreateRoleTalk/btnClose");
 					program.Server.Send("{\"proto\":\"WxPrepay\",\"appid\":\"a\",\"partnerid\":\"p\",\"prepayid\":\"1\",\"noncestr\":\"n\",\"timestamp\":\"0\",\"sign\":\"s\"}");
 					for (int i = 0; i < 100 && !log.ToString().Contains("OnWxPayEnd"); i++)
 					{
