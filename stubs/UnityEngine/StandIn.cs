@@ -738,7 +738,7 @@ namespace UnityEngine
                     Type ft = f.FieldType;
                     if (IsFillable(ft))
                     {
-                        if (!Object.IsNull(f.GetValue(c) as Object)) continue;
+                        if (!Object.IsNull(f.GetValue(c) as Object) || arrayLengths.TryGetValue(FieldKey(c, f), out int none) && none == 0) continue;
                         Component sibling = Sibling(c, ft);
                         if (sibling != null) f.SetValue(c, sibling);
                         else if (CanMake(ft, chain)) f.SetValue(c, MakeChild(go, f.Name, ft, chain, FieldKey(c, f)));
