@@ -86,7 +86,7 @@ public class DlgHandbookArea : MonoBehaviour
 	
 	public void OnTapIcon(GameObject goIcon,int pet_id)
 	{
-		PetInfo pi = PetInfo.GetInfo(pet_id);
+		PetInfo pi = PetInfo.GetInfo(pet_id, 0);
 		focusPetId = pet_id;
 		goFocus.transform.localPosition = goIcon.transform.localPosition + new Vector3(0,20f,0);
 		labIDName.text = pi.id.ToString("D3") + "  " + pi.GetName();

@@ -704,7 +704,7 @@ namespace UnityEngine
             if (types.Count == 0) return null;
             GameObject root = NewTemplate(last);
             List<Component> added = types.Select(t => AddComponentRaw(root, t)).ToList();
-            foreach (Component c in added) Fill(c, new List<Type>(types));
+            foreach (Component c in added) Fill(c, types.Where(t => !IsEngineSide(t)).ToList());
             prefabs[path] = root;
             return root;
         }
@@ -768,12 +768,20 @@ namespace UnityEngine
         }
 
         // Another component of the field's type on the same object (prefab/roleInMap's scripts, a
-        // [RequireComponent]'s component) is what the field refers to.
+        // [RequireComponent]'s component) is what the field refers to. A script's field of an engine
+        // or NGUI type gets its own child all the same: a row's delete button is not the row.
         static Component Sibling(Component c, Type ft)
         {
             if (ft == typeof(GameObject) || ft == typeof(Transform) || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour))
                 return null;
+            if (IsEngineSide(ft) && !IsEngineSide(c.GetType()))
+                return null;
             return c.m_GameObject.m_Components.FirstOrDefault(x => x != c && ft.IsInstanceOfType(x));
+        }
+
+        static bool IsEngineSide(Type t)
+        {
+            return t.Assembly == typeof(Object).Assembly || t.Assembly.GetName().Name == "Plugins";
         }
 
         static int ArrayLength(Component c, FieldInfo f)
@@ -811,6 +819,9 @@ namespace UnityEngine
                 }
                 at = h;
             }
+            // A holder that an "in X" line made before field X was filled is that field's object.
+            Transform made = t == typeof(GameObject) || t == typeof(Transform) ? at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == name) : null;
+            if (made != null) return t == typeof(GameObject) ? (Object)made.m_GameObject : made;
             GameObject child = new GameObject(name);
             Attach(child, at);
             List<Component> comps = new List<Component>();
