@@ -20,15 +20,7 @@ namespace Game.Tests
 				string screen = program.WaitFor("[map HUD]");
 				Assert.Contains("labMapName: [F5E836FF]Green Town", screen);
 
-				// Tap-to-move is off until the settings turn it on.
-				program.Run("tap UIMap/goContainer/mainBall", "tap Dlg/DlgMainMenu/btn9");
-				program.WaitFor("Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");
-				program.Run("tap Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");
-				program.WaitFor("Dlg/DlgSettingSnd/labClickMove: 关");
-				program.Run("tap Dlg/DlgSettingSnd/btnClickMove");
-				program.WaitFor("Dlg/DlgSettingSnd/labClickMove: 开");
-				program.Run("tap Dlg/DlgSettingSnd/btnBack", "tap Dlg/DlgSetting/btnBack", "tap Dlg/DlgMainMenu/btnBack");
-
+				program.TurnTapToMoveOn();
 				program.Run("tapcell 11 9");
 				program.WaitFor("role 11,9\n");
 				// Cells 12,8 to 12,10 are blocked: the way to 13,9 goes round them.

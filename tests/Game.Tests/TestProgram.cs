@@ -105,6 +105,21 @@ namespace Game.Tests
 			WaitFor("map Green Town: role 5,5");
 		}
 
+		/// <summary>Turns tap-to-move on in the settings, as a player must before tapping the map.</summary>
+		public void TurnTapToMoveOn()
+		{
+			WaitFor("button UIMap/goContainer/mainBall");
+			Run("tap UIMap/goContainer/mainBall");
+			WaitFor("Dlg/DlgMainMenu/btn9");
+			Run("tap Dlg/DlgMainMenu/btn9");
+			WaitFor("Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");
+			Run("tap Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");
+			WaitFor("Dlg/DlgSettingSnd/labClickMove: 关");
+			Run("tap Dlg/DlgSettingSnd/btnClickMove");
+			WaitFor("Dlg/DlgSettingSnd/labClickMove: 开");
+			Run("tap Dlg/DlgSettingSnd/btnBack", "tap Dlg/DlgSetting/btnBack", "tap Dlg/DlgMainMenu/btnBack");
+		}
+
 		public void Dispose()
 		{
 			StandIn.Clear();
