@@ -128,39 +128,52 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The longest leading part that names an active object, then child names; "name#k" is the
-		/// k-th of the children with that name, as show prints them.
+		/// The longest leading part that names an active object, then child names (a child's name may
+		/// hold '/', as dialogs' names do); "name#k" is the k-th of the children with that name, as
+		/// show prints them.
 		/// </summary>
 		public static GameObject FindPath(string path)
 		{
 			for (int cut = path.Length; cut > 0; cut = path.LastIndexOf('/', cut - 1))
 			{
 				GameObject go = GameObject.Find(path.Substring(0, cut));
-				if (go == null)
+				if (go != null)
 				{
-					continue;
+					Transform t = Child(go.transform, cut < path.Length ? path.Substring(cut + 1).Split('/') : new string[0], 0);
+					return t == null ? null : t.gameObject;
 				}
-				Transform t = go.transform;
-				string rest = cut < path.Length ? path.Substring(cut + 1) : string.Empty;
-				foreach (string part in rest.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+			}
+			return null;
+		}
+
+		static Transform Child(Transform t, string[] parts, int from)
+		{
+			if (from == parts.Length)
+			{
+				return t;
+			}
+			for (int upto = parts.Length; upto > from; --upto)
+			{
+				string name = string.Join("/", parts, from, upto - from);
+				int hash = name.LastIndexOf('#'), k;
+				if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out k))
 				{
-					string[] nk = part.Split('#');
-					int k = nk.Length > 1 ? Convert.ToInt32(nk[1]) : 0;
-					Transform found = null;
-					for (int i = 0; i < t.childCount && found == null; ++i)
+					k = 0;
+					hash = name.Length;
+				}
+				name = name.Substring(0, hash);
+				for (int i = 0; i < t.childCount; ++i)
+				{
+					if (t.GetChild(i).name == name && k-- == 0)
 					{
-						if (t.GetChild(i).name == nk[0] && k-- == 0)
+						Transform found = Child(t.GetChild(i), parts, upto);
+						if (found != null)
 						{
-							found = t.GetChild(i);
+							return found;
 						}
+						break;
 					}
-					if (found == null)
-					{
-						return null;
-					}
-					t = found;
 				}
-				return t.gameObject;
 			}
 			return null;
 		}

@@ -55,6 +55,20 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Runs frames until the client has sent the packet (from index on); returns it.</summary>
+		public string WaitForPacket(string proto, int from = 0, double seconds = 15)
+		{
+			var sw = Stopwatch.StartNew();
+			string packet = Server.WaitFor(proto, 0, from);
+			while (packet == null && sw.Elapsed.TotalSeconds < seconds)
+			{
+				Commands.Wait(0.05);
+				packet = Server.WaitFor(proto, 0, from);
+			}
+			Assert.NotNull(packet);
+			return packet;
+		}
+
 		/// <summary>Runs frames until the screen shows the text; returns the screen.</summary>
 		public string WaitFor(string text, double seconds = 15)
 		{
