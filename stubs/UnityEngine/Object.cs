@@ -102,9 +102,11 @@ namespace UnityEngine
             return default(T);
         }
 
+        // Called on an inactive object, the search takes in its inactive children: the scripts read
+        // the label of a button they have just hidden (DlgItems_WhatToDo) and rely on finding it.
         public T GetComponentInChildren<T>()
         {
-            foreach (GameObject go in StandIn.Subtree(this, false))
+            foreach (GameObject go in StandIn.Subtree(this, !activeInHierarchy))
             {
                 T t = go.GetComponent<T>();
                 if (t != null) return t;
