@@ -69,6 +69,7 @@ namespace Host
 			}
 			catch (Exception e)
 			{
+				Console.Error.WriteLine("Exception: " + e);
 				return "error: " + e.Message + "\n";
 			}
 		}
