@@ -74,9 +74,10 @@ namespace Host
 			}
 		}
 
-		// A frame runs before each tap or typed text, so that a dialog just opened has started.
+		// Two frames run before each tap or typed text, so that a dialog opened by the last frame has started.
 		string Tap(string arg)
 		{
+			Frame();
 			Frame();
 			string[] a = arg.Split(' ');
 			GameObject go = FindPath(a[0]);
@@ -102,6 +103,7 @@ namespace Host
 		{
 			string[] a = arg.Split(' ');
 			Frame();
+			Frame();
 			if (MainRoleCtrl.cs == null || UIMap.cs == null)
 			{
 				return "no map\n";
@@ -116,6 +118,7 @@ namespace Host
 
 		string TypeText(string arg)
 		{
+			Frame();
 			Frame();
 			string[] a = arg.Split(new[] { ' ' }, 2);
 			GameObject go = FindPath(a[0]);
