@@ -35,8 +35,6 @@ public partial class GameServer
     public string RoleFile = Path.Combine(AppContext.BaseDirectory, "role.json");
     /// <summary>Where every received packet and HTTP request is printed, one line each.</summary>
     public TextWriter Log = Console.Out;
-    /// <summary>Raised with the JSON text of every packet received over TCP.</summary>
-    public event Action<string> PacketReceived;
 
     internal static readonly JsonSerializerOptions JsonOpts = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     readonly Dictionary<string, Account> accounts = new(StringComparer.OrdinalIgnoreCase);
@@ -87,12 +85,12 @@ public partial class GameServer
 
     static string ReadOr(string path, string dflt) => File.Exists(path) ? File.ReadAllText(path) : dflt;
 
-    /// <summary>Adds an account (as reg=1 would); withRole gives it the role of role.json named after the account.</summary>
-    public Account AddAccount(string acc, string pwdMd5 = "", string phone = "", bool withRole = false)
+    /// <summary>Adds an account, as reg=1 does.</summary>
+    public Account AddAccount(string acc, string pwdMd5, string phone)
     {
         lock (accounts)
         {
-            var a = new Account { Acc = acc, Pwd = pwdMd5, Phone = phone, Serial = nextSerial++, HasRole = withRole, RoleName = withRole ? acc : "" };
+            var a = new Account { Acc = acc, Pwd = pwdMd5, Phone = phone, Serial = nextSerial++, };
             accounts[acc] = a;
             return a;
         }
@@ -139,7 +137,6 @@ public partial class GameServer
     {
         Print("recv " + json);
         lock (received) { received.Add(json); Monitor.PulseAll(received); }
-        PacketReceived?.Invoke(json);
     }
 
     internal void RemoveSession(Session s) { lock (sessions) sessions.Remove(s); }

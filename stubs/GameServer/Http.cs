@@ -28,7 +28,6 @@ public partial class GameServer
             var f = ParseForm(ctx.Request.Url.Query.TrimStart('?'));
             foreach (var kv in ParseForm(body)) f[kv.Key] = kv.Value;
 
-            if (path.StartsWith("/dl/")) { ServeFile(ctx, path); return; }
             string name = path.Substring(path.LastIndexOf('/') + 1);
             object reply = name switch
             {
@@ -145,18 +144,5 @@ public partial class GameServer
             return new { res = "ShowMsg", msg = "账号或手机号不正确", sec = 5 };
         a.Phone = Get(f, "newpn");
         return new { res = "ShowMsg", msg = "手机号已修改", sec = 5 };
-    }
-
-    /// <summary>/dl/{res_ver}/[{os}/]{file}: a file of the data folder, where the client would download it.</summary>
-    void ServeFile(HttpListenerContext ctx, string path)
-    {
-        var parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries).Skip(2).ToList();
-        if (parts.Count > 1 && parts[0] is "win" or "mac" or "ios" or "and") parts.RemoveAt(0);
-        string file = Path.GetFullPath(Path.Combine(DataFolder, Path.Combine(parts.Select(WebUtility.UrlDecode).ToArray())));
-        if (!file.StartsWith(DataFolder) || !File.Exists(file)) { Answer(ctx, 404, "not found", "text/plain"); return; }
-        byte[] bytes = File.ReadAllBytes(file);
-        ctx.Response.ContentLength64 = bytes.Length;
-        ctx.Response.OutputStream.Write(bytes);
-        ctx.Response.Close();
     }
 }

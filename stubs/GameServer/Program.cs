@@ -4,7 +4,6 @@ using GameServerStandIn;
 int httpPort = 8080, tcpPort = 9101;
 string data = "data";
 var server = new GameServer();
-var accounts = new List<string>();
 for (int i = 0; i + 1 < args.Length; i += 2)
 {
     string v = args[i + 1];
@@ -13,15 +12,10 @@ for (int i = 0; i + 1 < args.Length; i += 2)
         case "--http-port": httpPort = int.Parse(v); break;
         case "--tcp-port": tcpPort = int.Parse(v); break;
         case "--data": data = v; break;
-        case "--role": server.RoleFile = v; break;
-        case "--game-ver": server.GameVer = v; break;
-        case "--news": server.News = v; break;
-        case "--account": accounts.Add(v); break; // an account that already has a role
         default: Console.Error.WriteLine($"unknown option {args[i]}"); return 1;
     }
 }
 server.Start(httpPort, tcpPort, data);
-foreach (var acc in accounts) server.AddAccount(acc, withRole: true);
 Console.WriteLine($"http 127.0.0.1:{server.HttpPort} tcp 127.0.0.1:{server.TcpPort}");
 Console.CancelKeyPress += (_, e) => { server.Stop(); };
 

@@ -60,9 +60,8 @@ public class UIToggle : UIWidgetContainer
     public static UIToggle current;
 
     public List<EventDelegate> onChange = new List<EventDelegate>();
-    // Toggles with the same nonzero group are exclusive.
+    // Toggles with the same nonzero group are exclusive (the prefab filler numbers an array's toggles).
     public int group;
-    public bool startsActive;
 
     [SerializeField] bool mValue;
 
@@ -70,7 +69,6 @@ public class UIToggle : UIWidgetContainer
 
     void Awake() { all.Add(this); }
     void OnDestroy() { all.Remove(this); }
-    void Start() { if (startsActive) Set(true, true); }
 
     // Turning one on turns the others of its group off first; each one that changes fires its
     // onChange when notify is set.

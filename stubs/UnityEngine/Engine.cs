@@ -76,17 +76,17 @@ namespace UnityEngine
         LeftControl = 306, LeftAlt = 308,
     }
 
-    // Keys and mouse buttons come from the host: StandIn.PressKey, StandIn.PressMouseButton, StandIn.mousePosition.
+    // Keys come from the host (StandIn.PressKey); taps go through NGUI, so the mouse is never pressed.
     public static class Input
     {
-        public static bool anyKey { get { return StandIn.keysHeld.Count > 0 || StandIn.mouseDown.Count > 0; } }
-        public static bool anyKeyDown { get { return StandIn.keysDown.Count > 0 || StandIn.mouseDown.Count > 0; } }
-        public static Vector3 mousePosition { get { return StandIn.mousePosition; } }
+        public static bool anyKey { get { return StandIn.keysHeld.Count > 0; } }
+        public static bool anyKeyDown { get { return StandIn.keysDown.Count > 0; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
 
         public static bool GetKey(KeyCode key) { return StandIn.keysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return StandIn.keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return StandIn.keysUp.Contains(key); }
-        public static bool GetMouseButtonDown(int button) { return StandIn.mouseDown.Contains(button); }
+        public static bool GetMouseButtonDown(int button) { return false; }
     }
 
     // Kept in persistentDataPath/PlayerPrefs.json, written at each change.

@@ -13,12 +13,8 @@ namespace UnityEngine
     {
         // The Assets/Resources folder: text assets and prefabs.txt.
         public static string resourcesFolder = "Assets/Resources";
-        // Debug.Log/LogWarning go to Console.Out, LogError and exceptions to Console.Error; false: nowhere.
-        public static bool logToConsole = true;
         // Set by Application.Quit.
         public static bool quitRequested;
-        // What Input.mousePosition answers.
-        public static Vector3 mousePosition;
 
         internal static float time, unscaledDeltaTime, deltaTime, realtime, timeScale = 1f;
         internal static int frameCount;
@@ -29,9 +25,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-        internal static readonly HashSet<int> mouseDown = new HashSet<int>();
         static readonly HashSet<KeyCode> keysPressed = new HashSet<KeyCode>();
-        static readonly HashSet<int> mousePressed = new HashSet<int>();
 
         class Invocation
         {
@@ -49,14 +43,11 @@ namespace UnityEngine
         // The key is down (GetKeyDown, GetKey) during the next frame and up (GetKeyUp) in the frame after.
         public static void PressKey(KeyCode k) { keysPressed.Add(k); }
 
-        // GetMouseButtonDown(button) is true during the next frame.
-        public static void PressMouseButton(int button) { mousePressed.Add(button); }
-
-        // A new active object: a root, or a child of parent.
-        public static GameObject NewObject(string name, Transform parent = null)
+        // A new active root object.
+        public static GameObject NewObject(string name)
         {
             GameObject go = new GameObject(name);
-            Attach(go, parent);
+            Attach(go, null);
             return go;
         }
 
@@ -73,9 +64,10 @@ namespace UnityEngine
         // type that is null gets a new child object named after the field carrying that component,
         // built the same way (a type already on the chain being built is left null; abstract types
         // and interfaces are skipped), unless another component of that type sits on the same object:
-        // then it refers to that one. An array or List gets the length that prefabs.txt gives as
-        // "Class.field = N", else 4 (as many as most scripts index); a non-empty array keeps its length and gets its null slots filled.
-        public static void FillSerializedFields(Component c)
+        // then it refers to that one (see Sibling). prefabs.txt gives array lengths (else 4, as many as
+        // most scripts index), extra components and nesting; a non-empty array keeps its length and
+        // gets its null slots filled.
+        static void FillSerializedFields(Component c)
         {
             Fill(c, new List<Type> { c.GetType() });
             Sync(c.m_GameObject);
@@ -98,9 +90,6 @@ namespace UnityEngine
             keysDown.Clear();
             keysDown.UnionWith(keysPressed);
             keysPressed.Clear();
-            mouseDown.Clear();
-            mouseDown.UnionWith(mousePressed);
-            mousePressed.Clear();
 
             List<MonoBehaviour> live = new List<MonoBehaviour>();
             foreach (GameObject root in roots.ToArray())
@@ -131,7 +120,7 @@ namespace UnityEngine
             }
         }
 
-        // Destroys every object (OnDisable, OnDestroy) and resets time, keys, mouse, the prefab cache and quitRequested.
+        // Destroys every object (OnDisable, OnDestroy) and resets time, keys, the prefab cache and quitRequested.
         public static void Clear()
         {
             foreach (GameObject go in roots.ToArray()) DestroyNow(go);
@@ -140,12 +129,10 @@ namespace UnityEngine
             invokes.Clear();
             pendingDestroys.Clear();
             keysDown.Clear(); keysHeld.Clear(); keysUp.Clear(); keysPressed.Clear();
-            mouseDown.Clear(); mousePressed.Clear();
             time = unscaledDeltaTime = deltaTime = realtime = 0f;
             timeScale = 1f;
             frameCount = 0;
             quitRequested = false;
-            mousePosition = Vector3.zero;
             prefabs.Clear();
             prefabList = null;
         }
@@ -751,6 +738,7 @@ namespace UnityEngine
                         if (arr == null || arr.Length == 0) arr = Array.CreateInstance(et, ArrayLength(c, f));
                         for (int i = 0; i < arr.Length; i++)
                             if (Object.IsNull(arr.GetValue(i) as Object)) arr.SetValue(MakeChild(go, ElementName(c, f) + i, et, chain, FieldKey(c, f)), i);
+                        Group(arr);
                         f.SetValue(c, arr);
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsFillable(ft.GetGenericArguments()[0]))
@@ -761,6 +749,7 @@ namespace UnityEngine
                         if (list == null) list = (IList)Activator.CreateInstance(ft);
                         if (list.Count == 0)
                             for (int i = 0, n = ArrayLength(c, f); i < n; i++) list.Add(MakeChild(go, ElementName(c, f) + i, et, chain, FieldKey(c, f)));
+                        Group(list);
                         f.SetValue(c, list);
                     }
                 }
@@ -787,6 +776,20 @@ namespace UnityEngine
         static int ArrayLength(Component c, FieldInfo f)
         {
             return arrayLengths.TryGetValue(FieldKey(c, f), out int n) ? n : 4;
+        }
+
+        static int groups;
+
+        // The elements of one array field are one group, as the prefabs set NGUI's toggles (a
+        // dialog's tabs): each gets the array's own number in a public int field "group".
+        static void Group(IEnumerable elements)
+        {
+            int id = ++groups;
+            foreach (object o in elements)
+            {
+                FieldInfo g = o == null ? null : o.GetType().GetField("group");
+                if (g != null && g.FieldType == typeof(int)) g.SetValue(o, id);
+            }
         }
 
         // An element is named after its field, or as "Class.field = N name" gives, then its index.
@@ -847,7 +850,6 @@ namespace UnityEngine
 
         internal static void LogTo(bool error, string text)
         {
-            if (!logToConsole) return;
             if (error) Console.Error.WriteLine(text);
             else Console.Out.WriteLine(text);
         }
