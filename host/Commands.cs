@@ -8,7 +8,7 @@ namespace Host
 {
 	/// <summary>
 	/// The typed commands of the start, run between frames:
-	/// show | tap &lt;path&gt; [x y] | type &lt;path&gt; &lt;text&gt; | key &lt;KeyCode&gt; | wait &lt;seconds&gt; | quit.
+	/// show | tap &lt;path&gt; [x y] | hold &lt;path&gt; &lt;seconds&gt; | type &lt;path&gt; &lt;text&gt; | key &lt;KeyCode&gt; | wait &lt;seconds&gt; | quit.
 	/// A path is an object's name (dialogs are named "Dlg/DlgX") followed by '/' and child names.
 	/// </summary>
 	public class Commands
@@ -50,6 +50,7 @@ namespace Host
 					case "": return string.Empty;
 					case "show": return Show();
 					case "tap": return Tap(arg);
+					case "hold": return Hold(arg);
 					case "tapcell": return TapCell(arg);
 					case "type": return TypeText(arg);
 					case "key":
@@ -93,6 +94,23 @@ namespace Host
 			bool done = NGUIStandIn.Tap(go, pos);
 			Frame();
 			return done ? string.Empty : "not tappable: " + a[0] + "\n";
+		}
+
+		/// <summary>Presses the object at path, runs frames for the seconds, then releases it.</summary>
+		string Hold(string arg)
+		{
+			Frame();
+			Frame();
+			string[] a = arg.Split(' ');
+			GameObject go = FindPath(a[0]);
+			if (!NGUIStandIn.Press(go, true))
+			{
+				return "not tappable: " + a[0] + "\n";
+			}
+			Wait(a.Length > 1 ? Convert.ToDouble(a[1]) : 1);
+			NGUIStandIn.Press(go, false);
+			Frame();
+			return string.Empty;
 		}
 
 		/// <summary>

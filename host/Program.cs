@@ -29,7 +29,7 @@ namespace Host
 			reader.IsBackground = true;
 			reader.Start();
 
-			Console.WriteLine("ready: type show, tap <path> [x y], type <path> <text>, key <KeyCode>, wait <seconds>, quit");
+			Console.WriteLine("ready: type show, tap <path> [x y], hold <path> <seconds>, type <path> <text>, key <KeyCode>, wait <seconds>, quit");
 			while (!commands.quit)
 			{
 				string line;

@@ -130,6 +130,7 @@ public class ResMgr : MonoBehaviour
 
         try
         {
+            sw = new StreamWriter(resPath + "/log.txt", true);
         }
         catch (Exception)
         {

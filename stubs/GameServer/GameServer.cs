@@ -27,8 +27,9 @@ public partial class GameServer
     public string DataFolder { get; private set; }
     /// <summary>server_list.php game_ver; the client asks for a new package when it compares greater than Application.version.</summary>
     public string GameVer = "0.1.3";
-    /// <summary>Text of load_news.php and server_list.php "news"; empty shows no news dialog.</summary>
-    public string News = "";
+    /// <summary>File of the text of load_news.php and server_list.php "news", read at each request;
+    /// missing or empty shows no news.</summary>
+    public string NewsFile = Path.Combine(AppContext.BaseDirectory, "news.txt");
     /// <summary>Text of load_dlglogin_title.php (the login dialog's notice label).</summary>
     public string Title = "local stand-in server";
     /// <summary>JSON array of the packets sent for a role (see role.json).</summary>
@@ -43,7 +44,9 @@ public partial class GameServer
     string verData, verRes;
     List<(string proto, string json)> rolePackets;
     HttpListener http;
-    TcpListener tcp;
+    /// <summary>One TCP listener a channel: the given port is channel 1's, the others follow it.</summary>
+    public int Channels = 2;
+    readonly List<TcpListener> tcp = new();
     volatile bool running;
 
     public void Start(int httpPort, int tcpPort, string dataFolder)
@@ -56,10 +59,17 @@ public partial class GameServer
             .Select(n => ((string)n["proto"], n.ToJsonString(JsonOpts))).ToList();
         running = true;
 
-        tcp = new TcpListener(IPAddress.Loopback, tcpPort);
-        tcp.Start();
-        TcpPort = ((IPEndPoint)tcp.LocalEndpoint).Port;
-        new Thread(AcceptLoop) { IsBackground = true, Name = "tcp-accept" }.Start();
+        for (int i = 0; i < Channels; i++)
+        {
+            // The client takes a channel from its port's last two digits, so no two may share them.
+            var l = new TcpListener(IPAddress.Loopback, tcpPort == 0 ? 0 : tcpPort + i);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            if (tcp.Any(o => ((IPEndPoint)o.LocalEndpoint).Port % 100 == port % 100)) { l.Stop(); i--; continue; }
+            tcp.Add(l);
+            new Thread(() => AcceptLoop(l)) { IsBackground = true, Name = "tcp-accept" }.Start();
+        }
+        TcpPort = ((IPEndPoint)tcp[0].LocalEndpoint).Port;
 
         if (httpPort == 0)
         {
@@ -79,11 +89,15 @@ public partial class GameServer
     {
         running = false;
         try { http?.Close(); } catch { }
-        try { tcp?.Stop(); } catch { }
+        foreach (var l in tcp) try { l.Stop(); } catch { }
         lock (sessions) { foreach (var s in sessions.ToList()) s.Close(); }
     }
 
     static string ReadOr(string path, string dflt) => File.Exists(path) ? File.ReadAllText(path) : dflt;
+
+    /// <summary>The channels as list_channel.php gives them: the number the client reads off the port, and the address.</summary>
+    public object[] ChannelList() => tcp.Select(l => ((IPEndPoint)l.LocalEndpoint).Port)
+        .Select(port => (object)new { channel = port % 100, service = $"127.0.0.1:{port}" }).ToArray();
 
     /// <summary>Adds an account, as reg=1 does.</summary>
     public Account AddAccount(string acc, string pwdMd5, string phone)

@@ -35,9 +35,9 @@ public partial class GameServer
                 "check_login.php" => CheckLogin(f),
                 "server_list.php" => ServerList(),
                 "enter_game.php" => EnterGame(f),
-                "list_channel.php" => new[] { new { channel = TcpPort % 100, service = $"127.0.0.1:{TcpPort}" } },
+                "list_channel.php" => ChannelList(),
                 "load_dlglogin_title.php" => Title,
-                "load_news.php" => News,
+                "load_news.php" => ReadOr(NewsFile, ""),
                 "reset_password.php" => ResetPassword(f),
                 "reset_phone.php" => ResetPhone(f),
                 "forget_acc.php" => new { res = "ShowMsg", msg = "stand-in server: accounts live in memory only", sec = 3 },
@@ -78,10 +78,12 @@ public partial class GameServer
         return d;
     }
 
+    static string Md5(string s) => Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(s)));
+
     static string Get(Dictionary<string, string> f, string key) => f.TryGetValue(key, out var v) ? v : "";
 
-    /// <summary>/{pt}/login.php: reg=1 registers, reg=0 checks that the account exists. The password
-    /// is not checked (reg=0 sends it hashed with the sign salt, and signs are not checked).</summary>
+    /// <summary>/{pt}/login.php: reg=1 registers with pwd = md5(lower-case account + password);
+    /// reg=0 checks pwd = md5("&lt;sign-salt&gt;" + that + dt), as GameStart.DoLogin hashes it.</summary>
     object Login(Dictionary<string, string> f)
     {
         string acc = Get(f, "acc").Trim();
@@ -93,6 +95,7 @@ public partial class GameServer
             a = AddAccount(acc, Get(f, "pwd"), Get(f, "pn"));
         }
         else if (a == null) return new { res = "账号不存在" };
+        else if (Get(f, "pwd") != Md5("<sign-salt>" + a.Pwd + Get(f, "dt"))) return new { res = "密码错误" };
         a.LoginToken = NewKey();
         // data "A_B": the client posts A + "_" + md5(A + B) and uid to check_login.php.
         return new { res = "OK", data = a.Serial + "_" + a.LoginToken, uid = a.Serial.ToString() };
@@ -114,7 +117,7 @@ public partial class GameServer
 
     object ServerList() => new
     {
-        res = "OK", game_ver = GameVer, res_ver = verRes, data_ver = verData, news = News,
+        res = "OK", game_ver = GameVer, res_ver = verRes, data_ver = verData, news = ReadOr(NewsFile, ""),
         update_url = $"http://127.0.0.1:{HttpPort}/dl/", pkg_url = $"http://127.0.0.1:{HttpPort}/pkg",
         server_list = new[] { new { name = "stand-in server", id = "1", state = "1" } },
     };

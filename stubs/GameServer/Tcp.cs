@@ -13,12 +13,12 @@ public partial class GameServer
     public const int RoleEntityType = 0;
     readonly List<Session> sessions = new();
 
-    void AcceptLoop()
+    void AcceptLoop(TcpListener listener)
     {
         while (running)
         {
             TcpClient c;
-            try { c = tcp.AcceptTcpClient(); } catch { break; }
+            try { c = listener.AcceptTcpClient(); } catch { break; }
             var s = new Session(this, c);
             lock (sessions) sessions.Add(s);
             Print("tcp connected " + c.Client.RemoteEndPoint);

@@ -35,6 +35,17 @@ public static class NGUIStandIn
         return true;
     }
 
+    // A press (pressed true) or release on go, held between the two: the UIEventTrigger's onPress
+    // or onRelease fires and "OnPress"(pressed) is sent. False when go is inactive.
+    public static bool Press(GameObject go, bool pressed)
+    {
+        if (go == null || !go.activeInHierarchy) return false;
+        UIEventTrigger trigger = go.GetComponent<UIEventTrigger>();
+        if (trigger != null) trigger.Fire(pressed ? trigger.onPress : trigger.onRelease);
+        go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
     // Typing into the UIInput on go: the text (cut to characterLimit when set) becomes its value,
     // which fires onChange, then onSubmit fires. False when go is inactive or has no UIInput.
     public static bool Type(GameObject go, string text)

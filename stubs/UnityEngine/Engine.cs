@@ -213,12 +213,15 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
-    // Android classes: inert on this platform.
+    // Android classes: inert on this platform, but for the AliPay SDK class (AliSDK.cs).
     public class AndroidJavaObject
     {
         internal readonly string m_ClassName;
         public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
-        public void Call(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args)
+        {
+            if (m_ClassName == AliSDKActivity.ClassName) AliSDKActivity.Call(methodName, args);
+        }
         public void CallStatic(string methodName, params object[] args) { }
         public T GetStatic<T>(string fieldName) { return default(T); }
     }

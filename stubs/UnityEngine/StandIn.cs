@@ -602,8 +602,8 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, string[]> prefabList;        // path -> class names
         static Dictionary<string, int> arrayLengths;           // "Class.field" -> N
-        static Dictionary<string, string> holders;             // "Class.field" -> the child it sits in
-        static Dictionary<string, string> elementNames;        // "Class.field" -> name of its elements before the index
+        static Dictionary<string, string> holders;             // "Class.field" -> "[each ]path[: A B]" of the child it sits in
+        static Dictionary<string, string[]> elementNames;      // "Class.field" -> its elements' name before the index, or each one's name
         static Dictionary<string, Type> classes;
         static int classesFromAssemblies;
 
@@ -613,7 +613,7 @@ namespace UnityEngine
             prefabList = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
             arrayLengths = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
             holders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            elementNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            elementNames = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
             string file = Path.Combine(resourcesFolder, "prefabs.txt");
             if (!File.Exists(file)) return;
             foreach (string raw in File.ReadAllLines(file))
@@ -626,7 +626,7 @@ namespace UnityEngine
                 if (count != null && count.Length > 0 && int.TryParse(count[0], out int n))
                 {
                     arrayLengths[line.Substring(0, eq).Trim()] = n;
-                    if (count.Length > 1) elementNames[line.Substring(0, eq).Trim()] = count[1];
+                    if (count.Length > 1) elementNames[line.Substring(0, eq).Trim()] = count.Skip(1).ToArray();
                 }
                 else if (inside > 0)
                     holders[line.Substring(0, inside).Trim()] = line.Substring(inside + 4).Trim();
@@ -726,9 +726,9 @@ namespace UnityEngine
                     if (IsFillable(ft))
                     {
                         if (!Object.IsNull(f.GetValue(c) as Object) || arrayLengths.TryGetValue(FieldKey(c, f), out int none) && none == 0) continue;
-                        Component sibling = Sibling(c, ft);
+                        Component sibling = Sibling(c, ft) ?? (chain.Contains(ft) ? Ancestor(go, ft) : null);
                         if (sibling != null) f.SetValue(c, sibling);
-                        else if (CanMake(ft, chain)) f.SetValue(c, MakeChild(go, f.Name, ft, chain, FieldKey(c, f)));
+                        else if (CanMake(ft, chain)) f.SetValue(c, MakeChild(go, f.Name, ft, chain, FieldKey(c, f), c, -1));
                     }
                     else if (ft.IsArray && ft.GetArrayRank() == 1 && IsFillable(ft.GetElementType()))
                     {
@@ -737,7 +737,7 @@ namespace UnityEngine
                         Array arr = (Array)f.GetValue(c);
                         if (arr == null || arr.Length == 0) arr = Array.CreateInstance(et, ArrayLength(c, f));
                         for (int i = 0; i < arr.Length; i++)
-                            if (Object.IsNull(arr.GetValue(i) as Object)) arr.SetValue(MakeChild(go, ElementName(c, f) + i, et, chain, FieldKey(c, f)), i);
+                            if (Object.IsNull(arr.GetValue(i) as Object)) arr.SetValue(MakeChild(go, ElementName(c, f, i), et, chain, FieldKey(c, f), c, i), i);
                         Group(arr);
                         f.SetValue(c, arr);
                     }
@@ -748,7 +748,7 @@ namespace UnityEngine
                         IList list = (IList)f.GetValue(c);
                         if (list == null) list = (IList)Activator.CreateInstance(ft);
                         if (list.Count == 0)
-                            for (int i = 0, n = ArrayLength(c, f); i < n; i++) list.Add(MakeChild(go, ElementName(c, f) + i, et, chain, FieldKey(c, f)));
+                            for (int i = 0, n = ArrayLength(c, f); i < n; i++) list.Add(MakeChild(go, ElementName(c, f, i), et, chain, FieldKey(c, f), c, i));
                         Group(list);
                         f.SetValue(c, list);
                     }
@@ -766,6 +766,17 @@ namespace UnityEngine
             if (IsEngineSide(ft) && !IsEngineSide(c.GetType()))
                 return null;
             return c.m_GameObject.m_Components.FirstOrDefault(x => x != c && ft.IsInstanceOfType(x));
+        }
+
+        // In a saved prefab, a field whose type is the script of an object above it points at that object.
+        static Component Ancestor(GameObject go, Type ft)
+        {
+            for (Transform a = go.m_Transform.m_Parent; a != null; a = a.m_Parent)
+            {
+                Component found = a.m_GameObject.m_Components.FirstOrDefault(x => ft.IsInstanceOfType(x));
+                if (found != null) return found;
+            }
+            return null;
         }
 
         static bool IsEngineSide(Type t)
@@ -792,10 +803,12 @@ namespace UnityEngine
             }
         }
 
-        // An element is named after its field, or as "Class.field = N name" gives, then its index.
-        static string ElementName(Component c, FieldInfo f)
+        // An element is named after its field, or as "Class.field = N name" gives, then its index;
+        // "Class.field = N name0 name1 ..." names each element.
+        static string ElementName(Component c, FieldInfo f, int i)
         {
-            return elementNames.TryGetValue(FieldKey(c, f), out string name) ? name : f.Name;
+            if (!elementNames.TryGetValue(FieldKey(c, f), out string[] names)) return f.Name + i;
+            return names.Length == 1 ? names[0] + i : i < names.Length ? names[i] : f.Name + i;
         }
 
         // "Class.field" as prefabs.txt names it: the script's own class, else the declaring one.
@@ -806,32 +819,26 @@ namespace UnityEngine
             return f.DeclaringType.Name + "." + f.Name;
         }
 
-        // The field's child, inside the child that prefabs.txt names with "Class.field in X", and
-        // with the extra components of "Class.field: A B".
-        static Object MakeChild(GameObject parent, string name, Type t, List<Type> chain, string key)
+        // The field's child (element index of an array field, else -1), inside the holder that
+        // prefabs.txt names with "Class.field in X", with the extra components of "Class.field: A B"
+        // and "Class.field#index: A B"; "event=Method" there wires the child's event list (onPress,
+        // onClick, ...) to the owner's method, as Unity's editor does.
+        static Object MakeChild(GameObject parent, string name, Type t, List<Type> chain, string key, Component owner, int index)
         {
             Transform at = parent.m_Transform;
-            if (holders.TryGetValue(key, out string holder))
-            {
-                Transform h = at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == holder);
-                if (h == null)
-                {
-                    GameObject hg = new GameObject(holder);
-                    Attach(hg, at);
-                    h = hg.m_Transform;
-                }
-                at = h;
-            }
+            if (holders.TryGetValue(key, out string holder)) at = Holder(at, holder, index, chain);
             // A holder that an "in X" line made before field X was filled is that field's object.
-            Transform made = t == typeof(GameObject) || t == typeof(Transform) ? at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == name) : null;
-            if (made != null) return t == typeof(GameObject) ? (Object)made.m_GameObject : made;
-            GameObject child = new GameObject(name);
-            Attach(child, at);
+            Transform made = at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == name);
+            GameObject child = made != null ? made.m_GameObject : new GameObject(name);
+            if (made == null) Attach(child, at);
+            else if (t == typeof(GameObject) || t == typeof(Transform)) return t == typeof(GameObject) ? (Object)child : made;
             List<Component> comps = new List<Component>();
-            if (t != typeof(GameObject) && t != typeof(Transform)) comps.Add(AddComponentRaw(child, t));
-            if (prefabList.TryGetValue(key, out string[] extra))
-                foreach (string n in extra)
+            if (t != typeof(GameObject) && t != typeof(Transform)) comps.Add(child.m_Components.FirstOrDefault(x => t.IsInstanceOfType(x)) ?? AddComponentRaw(child, t));
+            List<string> wires = new List<string>();
+            foreach (string k in new[] { key, key + "#" + index })
+                foreach (string n in prefabList.TryGetValue(k, out string[] extra) ? extra : new string[0])
                 {
+                    if (n.Contains('=')) { wires.Add(n); continue; }
                     Type et = FindComponentType(n);
                     if (et == null) Debug.LogError("prefabs.txt: no class " + n + " for " + key);
                     else if (!child.m_Components.Any(x => et.IsInstanceOfType(x))) comps.Add(AddComponentRaw(child, et));
@@ -843,9 +850,48 @@ namespace UnityEngine
                 Fill(comp, chain);
                 chain.RemoveAt(chain.Count - 1);
             }
+            foreach (string w in wires)
+            {
+                // NGUI's EventDelegate(MonoBehaviour target, string methodName), in a list field of that name.
+                string[] ev = w.Split('=');
+                Component on = child.m_Components.FirstOrDefault(x => x.GetType().GetField(ev[0])?.GetValue(x) is IList);
+                if (on == null || !(owner is MonoBehaviour)) { Debug.LogError("prefabs.txt: no event " + w + " for " + key); continue; }
+                IList list = (IList)on.GetType().GetField(ev[0]).GetValue(on);
+                list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], owner, ev[1]));
+            }
             if (t == typeof(GameObject)) return child;
             if (t == typeof(Transform)) return child.m_Transform;
             return comps[0];
+        }
+
+        // "in X": the child at path X from the script's object ('/' between names, ".." for the
+        // parent), made where missing; "in each X": element index's own holder X0, X1, ...; ": A B"
+        // gives the holder those components.
+        static Transform Holder(Transform at, string spec, int index, List<Type> chain)
+        {
+            string[] parts = spec.Split(new[] { ':' }, 2);
+            string path = parts[0].Trim();
+            if (path.StartsWith("each ")) path = path.Substring(5).Trim() + Math.Max(index, 0);
+            foreach (string seg in path.Split('/'))
+            {
+                if (seg == "..") { at = at.m_Parent ?? at; continue; }
+                Transform h = at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == seg);
+                if (h == null)
+                {
+                    GameObject hg = new GameObject(seg);
+                    Attach(hg, at);
+                    h = hg.m_Transform;
+                }
+                at = h;
+            }
+            if (parts.Length > 1)
+                foreach (string n in parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Type ht = FindComponentType(n);
+                    if (ht == null) Debug.LogError("prefabs.txt: no class " + n + " for holder " + spec);
+                    else if (!at.m_GameObject.m_Components.Any(x => ht.IsInstanceOfType(x))) Fill(AddComponentRaw(at.m_GameObject, ht), chain);
+                }
+            return at;
         }
 
         internal static void LogTo(bool error, string text)
