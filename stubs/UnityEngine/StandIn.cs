@@ -623,7 +623,7 @@ namespace UnityEngine
                 if (hash >= 0) line = line.Substring(0, hash);
                 int eq = line.IndexOf('='), colon = line.IndexOf(':'), inside = line.IndexOf(" in ");
                 string[] count = eq > 0 ? line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries) : null;
-                if (count != null && count.Length > 0 && int.TryParse(count[0], out int n))
+                if (count != null && count.Length > 0 && int.TryParse(count[0], out int n) && (colon < 0 || eq < colon))
                 {
                     arrayLengths[line.Substring(0, eq).Trim()] = n;
                     if (count.Length > 1) elementNames[line.Substring(0, eq).Trim()] = count.Skip(1).ToArray();
@@ -676,7 +676,7 @@ namespace UnityEngine
             List<Type> types = new List<Type>();
             if (prefabList.TryGetValue(path, out string[] names))
             {
-                foreach (string n in names)
+                foreach (string n in names.Where(x => !x.Contains('=')))
                 {
                     Type t = FindComponentType(n);
                     if (t == null) Debug.LogError("prefabs.txt: no class " + n + " for " + path);
@@ -692,6 +692,8 @@ namespace UnityEngine
             GameObject root = NewTemplate(last);
             List<Component> added = types.Select(t => AddComponentRaw(root, t)).ToList();
             foreach (Component c in added) Fill(c, types.Where(t => !IsEngineSide(t)).ToList());
+            if (names != null) Assign(root, names, null);
+            Children(root, path, types.Where(t => !IsEngineSide(t)).ToList());
             prefabs[path] = root;
             return root;
         }
@@ -834,11 +836,11 @@ namespace UnityEngine
             else if (t == typeof(GameObject) || t == typeof(Transform)) return t == typeof(GameObject) ? (Object)child : made;
             List<Component> comps = new List<Component>();
             if (t != typeof(GameObject) && t != typeof(Transform)) comps.Add(child.m_Components.FirstOrDefault(x => t.IsInstanceOfType(x)) ?? AddComponentRaw(child, t));
-            List<string> wires = new List<string>();
+            List<string> values = new List<string>();
             foreach (string k in new[] { key, key + "#" + index })
                 foreach (string n in prefabList.TryGetValue(k, out string[] extra) ? extra : new string[0])
                 {
-                    if (n.Contains('=')) { wires.Add(n); continue; }
+                    if (n.Contains('=')) { values.Add(n); continue; }
                     Type et = FindComponentType(n);
                     if (et == null) Debug.LogError("prefabs.txt: no class " + n + " for " + key);
                     else if (!child.m_Components.Any(x => et.IsInstanceOfType(x))) comps.Add(AddComponentRaw(child, et));
@@ -850,15 +852,8 @@ namespace UnityEngine
                 Fill(comp, chain);
                 chain.RemoveAt(chain.Count - 1);
             }
-            foreach (string w in wires)
-            {
-                // NGUI's EventDelegate(MonoBehaviour target, string methodName), in a list field of that name.
-                string[] ev = w.Split('=');
-                Component on = child.m_Components.FirstOrDefault(x => x.GetType().GetField(ev[0])?.GetValue(x) is IList);
-                if (on == null || !(owner is MonoBehaviour)) { Debug.LogError("prefabs.txt: no event " + w + " for " + key); continue; }
-                IList list = (IList)on.GetType().GetField(ev[0]).GetValue(on);
-                list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], owner, ev[1]));
-            }
+            Assign(child, values.ToArray(), owner);
+            Children(child, key, chain);
             if (t == typeof(GameObject)) return child;
             if (t == typeof(Transform)) return child.m_Transform;
             return comps[0];
@@ -885,13 +880,71 @@ namespace UnityEngine
                 at = h;
             }
             if (parts.Length > 1)
-                foreach (string n in parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] names = parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string n in names.Where(x => !x.Contains('=')))
                 {
                     Type ht = FindComponentType(n);
                     if (ht == null) Debug.LogError("prefabs.txt: no class " + n + " for holder " + spec);
                     else if (!at.m_GameObject.m_Components.Any(x => ht.IsInstanceOfType(x))) Fill(AddComponentRaw(at.m_GameObject, ht), chain);
                 }
+                Assign(at.m_GameObject, names, null);
+            }
             return at;
+        }
+
+        // "X/name: A B", where X is a prefab's path or "Class.field": the prefab's root (the field's
+        // child, each element's) gets a child name with A B, one that no field names (a Tiled map's
+        // areas, a button's "Label"); "X/name = N" gives it N children name0..; "X/name/sub" is a child of that.
+        static void Children(GameObject go, string key, List<Type> chain)
+        {
+            string head = key + "/";
+            foreach (string name in prefabList.Keys.Concat(arrayLengths.Keys).Where(k => k.StartsWith(head, StringComparison.OrdinalIgnoreCase))
+                .Select(k => k.Substring(head.Length).Split('/')[0]).Distinct(StringComparer.OrdinalIgnoreCase).ToList())
+            {
+                string sub = head + name;
+                int n = arrayLengths.TryGetValue(sub, out int len) ? len : -1;
+                string[] tokens = prefabList.TryGetValue(sub, out string[] extra) ? extra : new string[0];
+                for (int i = 0; i < Math.Max(n, 1); i++)
+                {
+                    string cname = n < 0 ? name : name + i;
+                    GameObject c = go.m_Transform.m_Children.Select(x => x.m_GameObject).FirstOrDefault(x => x.m_Name == cname);
+                    if (c == null)
+                    {
+                        c = new GameObject(cname);
+                        Attach(c, go.m_Transform);
+                    }
+                    foreach (string cn in tokens.Where(x => !x.Contains('=')))
+                    {
+                        Type ct = FindComponentType(cn);
+                        if (ct == null) Debug.LogError("prefabs.txt: no class " + cn + " for " + sub);
+                        else if (!c.m_Components.Any(x => ct.IsInstanceOfType(x))) Fill(AddComponentRaw(c, ct), chain);
+                    }
+                    Assign(c, tokens, null);
+                    Children(c, sub, chain);
+                }
+            }
+        }
+
+        // "field=value" sets that field of the object's component that has it, as the editor saves
+        // it: a number, a text or "x,y" for a Vector2; for an event list (onClick, onPress, ..) it
+        // wires that event to the method of the script (owner) whose field made the object.
+        static void Assign(GameObject go, string[] tokens, Component owner)
+        {
+            foreach (string[] kv in tokens.Where(x => x.Contains('=')).Select(x => x.Split(new[] { '=' }, 2)))
+            {
+                Component c = go.m_Components.FirstOrDefault(x => x.GetType().GetField(kv[0]) != null);
+                FieldInfo f = c == null ? null : c.GetType().GetField(kv[0]);
+                if (f == null) { Debug.LogError("prefabs.txt: no field " + kv[0] + " on " + go.m_Name); continue; }
+                if (f.GetValue(c) is IList list && owner is MonoBehaviour)
+                {
+                    // NGUI's EventDelegate(MonoBehaviour target, string methodName).
+                    list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], owner, kv[1]));
+                    continue;
+                }
+                float[] xy = f.FieldType == typeof(Vector2) ? kv[1].Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
+                f.SetValue(c, xy != null ? new Vector2(xy[0], xy[1]) : Convert.ChangeType(kv[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            }
         }
 
         internal static void LogTo(bool error, string text)
