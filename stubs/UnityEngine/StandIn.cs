@@ -619,8 +619,8 @@ namespace UnityEngine
             foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw;
-                int hash = line.IndexOf('#');
-                if (hash >= 0) line = line.Substring(0, hash);
+                // A comment starts a line; '#' inside a key is an element's index.
+                if (line.TrimStart().StartsWith("#")) continue;
                 int eq = line.IndexOf('='), colon = line.IndexOf(':'), inside = line.IndexOf(" in ");
                 string[] count = eq > 0 ? line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries) : null;
                 if (count != null && count.Length > 0 && int.TryParse(count[0], out int n) && (colon < 0 || eq < colon))

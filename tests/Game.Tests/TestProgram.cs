@@ -89,6 +89,9 @@ namespace Game.Tests
 		/// </summary>
 		public void EnterGame(string acc)
 		{
+			// The login dialog shows the server's news first; registering before it has come would
+			// bring it up again on the way in.
+			WaitFor("Dlg/DlgMsg/labelMsg: " + File.ReadAllText(Server.NewsFile));
 			WaitFor("Dlg/DlgLogin/btnReg");
 			Run("tap Dlg/DlgLogin/btnReg");
 			WaitFor("Dlg/DlgReg/btnReg");
