@@ -5,10 +5,8 @@ namespace Game.Tests
 	// The markets the server opens: the pet auction, the item market and point trading.
 	public class MarketTests
 	{
-		// The login's news is loaded first: a login that outruns it shows the news again on the way in.
 		static void Open(TestProgram program, string acc, string showUI)
 		{
-			program.WaitFor("labelMsg: News of the stand-in server");
 			program.EnterMap(acc);
 			program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":0,\"id\":990001,\"dt\":0,\"cnt\":5000}}");
 			program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":0,\"id\":990002,\"dt\":0,\"cnt\":1000}}");
