@@ -91,6 +91,7 @@ public class DlgItems_CurItemInfo : MonoBehaviour
             curItemCnt.text = string.Empty;
             goSkillInfo.SetActive(false);
             labPrice.text = "0";
+            labHaveCnt.text = "0";
         }
         else
         {
