@@ -50,7 +50,7 @@ public class DlgPhoneReset : MonoBehaviour {
 
         if (newpass.Length != 11)
         {
-            DlgMsg.Show(StrInfo.GetFormatVal(codeName + "手机号必须是11位的"), 10);
+            DlgMsg.Show(StrInfo.GetFormatVal(codeName + "必须是11位的"), 10);
             return;
         }
 
