@@ -692,6 +692,9 @@ namespace UnityEngine
             GameObject root = NewTemplate(last);
             List<Component> added = types.Select(t => AddComponentRaw(root, t)).ToList();
             foreach (Component c in added) Fill(c, types.Where(t => !IsEngineSide(t)).ToList());
+            // "path/child: A B": a child that the code finds by name, with no field to make it.
+            foreach (string key in prefabList.Keys.Where(k => k.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase)).ToList())
+                Holder(root.m_Transform, key.Substring(path.Length + 1) + ":" + string.Join(" ", prefabList[key]), -1, new List<Type>());
             prefabs[path] = root;
             return root;
         }
