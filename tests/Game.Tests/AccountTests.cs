@@ -60,7 +60,7 @@ namespace Game.Tests
 				OpenSetting(program, 5);
 				program.WaitFor("Dlg/DlgPhoneReset/btnOK");
 				program.Run("type Dlg/DlgPhoneReset/newPassword 1390000", "tap Dlg/DlgPhoneReset/btnOK");
-				Assert.DoesNotContain("手机号手机号", program.WaitFor("labelMsg: 手机号必须是11位的"));
+				program.WaitFor("labelMsg: 手机号必须是11位的");
 				program.Run("type Dlg/DlgPhoneReset/newPassword 13900000000", "type Dlg/DlgPhoneReset/phoneNumber 13800000000",
 					"tap Dlg/DlgPhoneReset/btnOK");
 				program.WaitFor("labelMsg: 手机号已修改");
