@@ -692,6 +692,7 @@ namespace UnityEngine
             GameObject root = NewTemplate(last);
             List<Component> added = types.Select(t => AddComponentRaw(root, t)).ToList();
             foreach (Component c in added) Fill(c, types.Where(t => !IsEngineSide(t)).ToList());
+            Children(root, path, types.Where(t => !IsEngineSide(t)).ToList());
             prefabs[path] = root;
             return root;
         }
@@ -859,9 +860,34 @@ namespace UnityEngine
                 IList list = (IList)on.GetType().GetField(ev[0]).GetValue(on);
                 list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], owner, ev[1]));
             }
+            Children(child, key, chain);
             if (t == typeof(GameObject)) return child;
             if (t == typeof(Transform)) return child.m_Transform;
             return comps[0];
+        }
+
+        // "Class.field/name: A B" gives the field's child (each element's) a child name carrying A B;
+        // "Class.field/name = N" gives it N children name0..; "Class.field/name/sub ..." theirs in turn.
+        static void Children(GameObject go, string key, List<Type> chain)
+        {
+            foreach (string k in prefabList.Keys.Concat(arrayLengths.Keys).Distinct().ToList())
+            {
+                if (!k.StartsWith(key + "/", StringComparison.OrdinalIgnoreCase) || k.IndexOf('/', key.Length + 1) >= 0) continue;
+                string name = k.Substring(key.Length + 1);
+                int n = arrayLengths.TryGetValue(k, out int len) ? len : -1;
+                for (int i = 0; i < (n < 0 ? 1 : n); i++)
+                {
+                    GameObject c = new GameObject(n < 0 ? name : name + i);
+                    Attach(c, go.m_Transform);
+                    foreach (string cn in prefabList.TryGetValue(k, out string[] extra) ? extra : new string[0])
+                    {
+                        Type ct = FindComponentType(cn);
+                        if (ct == null) Debug.LogError("prefabs.txt: no class " + cn + " for " + k);
+                        else Fill(AddComponentRaw(c, ct), chain);
+                    }
+                    Children(c, k, chain);
+                }
+            }
         }
 
         // "in X": the child at path X from the script's object ('/' between names, ".." for the
