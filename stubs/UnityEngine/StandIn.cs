@@ -791,7 +791,7 @@ namespace UnityEngine
             return arrayLengths.TryGetValue(FieldKey(c, f), out int n) ? n : 4;
         }
 
-        static int groups;
+        static int groups = 100;   // groups up to 100 are left to prefabs.txt's "group=N"
 
         // The elements of one array field are one group, as the prefabs set NGUI's toggles (a
         // dialog's tabs): each gets the array's own number in a public int field "group".
