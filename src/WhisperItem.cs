@@ -112,6 +112,7 @@ public class WhisperItem : MonitorBase {
 	}
 	static public void Create( UIScrollView list, DaldeDor.WhisperData wd){
 		GameObject go = Instantiate( Resources.Load("Dlg/Prefab/WhisperItem")) as GameObject;
+		go.name = "WhisperItem" + wd.id;
 		go.transform.parent = list.transform;
 		go.transform.localScale = Vector3.one;
 		// The row is already a child here, so the first sits at half the panel height minus 68, at

@@ -604,6 +604,7 @@ namespace UnityEngine
         static Dictionary<string, int> arrayLengths;           // "Class.field" -> N
         static Dictionary<string, string> holders;             // "Class.field" -> "[each ]path[: A B]" of the child it sits in
         static Dictionary<string, string[]> elementNames;      // "Class.field" -> its elements' name before the index, or each one's name
+        static HashSet<string> selfFields;                     // "Class.field = self": the component of the script's own object
         static Dictionary<string, Type> classes;
         static int classesFromAssemblies;
 
@@ -614,6 +615,7 @@ namespace UnityEngine
             arrayLengths = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
             holders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             elementNames = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+            selfFields = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             string file = Path.Combine(resourcesFolder, "prefabs.txt");
             if (!File.Exists(file)) return;
             foreach (string raw in File.ReadAllLines(file))
@@ -628,6 +630,8 @@ namespace UnityEngine
                     arrayLengths[line.Substring(0, eq).Trim()] = n;
                     if (count.Length > 1) elementNames[line.Substring(0, eq).Trim()] = count.Skip(1).ToArray();
                 }
+                else if (count != null && count.Length == 1 && count[0] == "self")
+                    selfFields.Add(line.Substring(0, eq).Trim());
                 else if (inside > 0)
                     holders[line.Substring(0, inside).Trim()] = line.Substring(inside + 4).Trim();
                 else if (colon > 0)
@@ -726,7 +730,8 @@ namespace UnityEngine
                     if (IsFillable(ft))
                     {
                         if (!Object.IsNull(f.GetValue(c) as Object) || arrayLengths.TryGetValue(FieldKey(c, f), out int none) && none == 0) continue;
-                        Component sibling = Sibling(c, ft) ?? (chain.Contains(ft) ? Ancestor(go, ft) : null);
+                        Component sibling = (selfFields.Contains(FieldKey(c, f)) ? go.m_Components.FirstOrDefault(x => x != c && ft.IsInstanceOfType(x)) : Sibling(c, ft))
+                            ?? (chain.Contains(ft) ? Ancestor(go, ft) : null);
                         if (sibling != null) f.SetValue(c, sibling);
                         else if (CanMake(ft, chain)) f.SetValue(c, MakeChild(go, f.Name, ft, chain, FieldKey(c, f), c, -1));
                     }
