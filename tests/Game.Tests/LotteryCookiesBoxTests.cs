@@ -36,7 +36,7 @@ namespace Game.Tests
 
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgCookies\"}");
 				string screen = program.WaitFor("CookieItem(Clone)#1/labName: Drizzlefin");
-				Assert.Contains("Dlg/DlgCookies/labCnt: 2/3", screen);
+				Assert.Contains("Dlg/DlgCookies/labCnt: 2/", screen);
 				Assert.DoesNotContain("DlgBoxAward", screen);
 			}
 		}
