@@ -616,11 +616,10 @@ namespace UnityEngine
             elementNames = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
             string file = Path.Combine(resourcesFolder, "prefabs.txt");
             if (!File.Exists(file)) return;
-            foreach (string raw in File.ReadAllLines(file))
+            foreach (string line in File.ReadAllLines(file))
             {
-                string line = raw;
-                int hash = line.IndexOf('#');
-                if (hash >= 0) line = line.Substring(0, hash);
+                // A comment line starts with '#'; inside a line '#' is an element's index ("Class.field#2: A").
+                if (line.StartsWith("#")) continue;
                 int eq = line.IndexOf('='), colon = line.IndexOf(':'), inside = line.IndexOf(" in ");
                 string[] count = eq > 0 ? line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries) : null;
                 if (count != null && count.Length > 0 && int.TryParse(count[0], out int n))
