@@ -84,6 +84,8 @@ public class DlgLoadStaticData : MonoBehaviour
         InfoMgr<SkillInfo>.Parse(LoadStaticTableContent("jineng.json"));
         bar.value += step;
         yield return null;
+        PetInfo.handbookGlobal.Clear();
+        PetInfo.caPetList.Clear();
         InfoMgr<PetInfo>.Parse(LoadStaticTableContent("jingling.json"));
         bar.value += step;
         yield return null;

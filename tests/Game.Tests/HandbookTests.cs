@@ -1,0 +1,39 @@
+using Xunit;
+
+namespace Game.Tests
+{
+	// The handbook (main menu btn1): a pet's detail with its six stats, and a search for caught pets.
+	public class HandbookTests
+	{
+		[Fact]
+		public void ShowsAPetsDetailAndFindsTheCaughtPets()
+		{
+			using (var program = new TestProgram())
+			{
+				PvpTests.EnterMap(program, "reader1");
+				int me = program.Server.FindAccount("reader1").Serial;
+				program.Server.Send("{\"proto\":\"PetHistory\",\"data\":[{\"uid\":" + me + ",\"id\":1,\"dt\":0,\"d\":\"[{\\\"i\\\":0,\\\"s\\\":0,\\\"x\\\":0,\\\"t\\\":1797170000,\\\"m\\\":1}]\"},"
+					+ "{\"uid\":" + me + ",\"id\":2,\"dt\":0,\"d\":\"[]\"}]}");
+				PvpTests.MenuButton(program, 1);
+				program.WaitFor("button Dlg/DlgHandbook/btnGlobal");
+				program.Run("tap Dlg/DlgHandbook/btnGlobal");
+				program.WaitFor("HandbookPetItem(Clone)#0/labName: Leafkit");
+				program.Run("tap Dlg/DlgHandbookGlobal/listPet/HandbookPetItem(Clone)#0");
+				string screen = program.WaitFor("Dlg/DlgHandbookDetail/lab6D5: 45");
+				Assert.Contains("Dlg/DlgHandbookDetail/lab6D3: 65", screen);
+				program.Run("tap Dlg/DlgHandbookDetail/detail/btnBack", "tap Dlg/DlgHandbookGlobal/btnSearch");
+
+				program.WaitFor("HandbookSearchItem(Clone)#7/labSearchTitle: Caught");
+				program.Run("tap Dlg/DlgHandbookSearch/listView/HandbookSearchItem(Clone)#7");
+				program.WaitFor("handbookSearchItemSub(Clone)#2/labOpt: Not caught");
+				program.Run("tap Dlg/DlgHandbookSearchSub/listView/handbookSearchItemSub(Clone)#1");
+				program.WaitFor("HandbookSearchItem(Clone)#7/labSelVal: Caught");
+				program.Run("tap Dlg/DlgHandbookSearch/btnSearch");
+				screen = program.WaitFor("handbookSearchResultItem(Clone)/labName: Leafkit");
+				Assert.DoesNotContain("Emberpup", screen.Substring(screen.IndexOf("[Dlg/DlgHandbookSearchResult]")));
+				program.Run("tap Dlg/DlgHandbookSearchResult/listView/handbookSearchResultItem(Clone)");
+				program.WaitFor("Dlg/DlgHandbookDetail/detail/labIdName: 001  Leafkit");
+			}
+		}
+	}
+}
