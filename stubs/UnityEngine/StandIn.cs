@@ -618,11 +618,10 @@ namespace UnityEngine
             selfFields = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             string file = Path.Combine(resourcesFolder, "prefabs.txt");
             if (!File.Exists(file)) return;
-            foreach (string raw in File.ReadAllLines(file))
+            foreach (string line in File.ReadAllLines(file))
             {
-                string line = raw;
-                // A comment starts a line; '#' inside a key is an element's index.
-                if (line.TrimStart().StartsWith("#")) continue;
+                // A comment line starts with '#'; inside a line '#' is an element's index ("Class.field#2: A").
+                if (line.StartsWith("#")) continue;
                 int eq = line.IndexOf('='), colon = line.IndexOf(':'), inside = line.IndexOf(" in ");
                 string[] count = eq > 0 ? line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries) : null;
                 if (count != null && count.Length > 0 && int.TryParse(count[0], out int n) && (colon < 0 || eq < colon))
