@@ -25,9 +25,10 @@ namespace UnityEngine
             return Placeholder(typeof(T), path) as T;
         }
 
+        // A whole sheet: as many blank frames as the map's berry sheet is indexed by (BerryInMap).
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            return BlankSheet<T>(path);
+            return BlankSheet<T>(path, 512);
         }
 
         public static void UnloadUnusedAssets() { }
@@ -52,9 +53,9 @@ namespace UnityEngine
         }
 
         // A sprite sheet as the scripts index one: 16 frames (4 directions x 4 steps), each blank.
-        internal static T[] BlankSheet<T>(string name) where T : Object
+        internal static T[] BlankSheet<T>(string name, int frames = 16) where T : Object
         {
-            return Enumerable.Range(0, 16).Select(i => (T)Placeholder(typeof(T), name + "_" + i)).ToArray();
+            return Enumerable.Range(0, frames).Select(i => (T)Placeholder(typeof(T), name + "_" + i)).ToArray();
         }
     }
 

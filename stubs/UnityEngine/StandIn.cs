@@ -623,7 +623,7 @@ namespace UnityEngine
                 if (hash >= 0) line = line.Substring(0, hash);
                 int eq = line.IndexOf('='), colon = line.IndexOf(':'), inside = line.IndexOf(" in ");
                 string[] count = eq > 0 ? line.Substring(eq + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries) : null;
-                if (count != null && count.Length > 0 && int.TryParse(count[0], out int n))
+                if (count != null && count.Length > 0 && int.TryParse(count[0], out int n) && (colon < 0 || eq < colon))
                 {
                     arrayLengths[line.Substring(0, eq).Trim()] = n;
                     if (count.Length > 1) elementNames[line.Substring(0, eq).Trim()] = count.Skip(1).ToArray();
@@ -676,7 +676,7 @@ namespace UnityEngine
             List<Type> types = new List<Type>();
             if (prefabList.TryGetValue(path, out string[] names))
             {
-                foreach (string n in names)
+                foreach (string n in names.Where(x => !x.Contains('=')))
                 {
                     Type t = FindComponentType(n);
                     if (t == null) Debug.LogError("prefabs.txt: no class " + n + " for " + path);
@@ -692,6 +692,11 @@ namespace UnityEngine
             GameObject root = NewTemplate(last);
             List<Component> added = types.Select(t => AddComponentRaw(root, t)).ToList();
             foreach (Component c in added) Fill(c, types.Where(t => !IsEngineSide(t)).ToList());
+            if (names != null) SetValues(root, names);
+            // "path/a/b: A B": the prefab's child a/b with those components, an object that no field
+            // names (a Tiled map's areas).
+            foreach (string k in prefabList.Keys.Where(k => k.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase)).ToList())
+                Holder(root.m_Transform, k.Substring(path.Length + 1) + ":" + string.Join(" ", prefabList[k]), -1, new List<Type>());
             prefabs[path] = root;
             return root;
         }
@@ -885,13 +890,31 @@ namespace UnityEngine
                 at = h;
             }
             if (parts.Length > 1)
-                foreach (string n in parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] names = parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string n in names.Where(x => !x.Contains('=')))
                 {
                     Type ht = FindComponentType(n);
                     if (ht == null) Debug.LogError("prefabs.txt: no class " + n + " for holder " + spec);
                     else if (!at.m_GameObject.m_Components.Any(x => ht.IsInstanceOfType(x))) Fill(AddComponentRaw(at.m_GameObject, ht), chain);
                 }
+                SetValues(at.m_GameObject, names);
+            }
             return at;
+        }
+
+        // "field=value" sets that plain field of the object's component that has it, as the editor
+        // saves it: a number, a text, or "x,y" for a Vector2.
+        static void SetValues(GameObject go, string[] names)
+        {
+            foreach (string[] kv in names.Where(x => x.Contains('=')).Select(x => x.Split(new[] { '=' }, 2)))
+            {
+                Component c = go.m_Components.FirstOrDefault(x => x.GetType().GetField(kv[0]) != null);
+                if (c == null) { Debug.LogError("prefabs.txt: no field " + kv[0] + " on " + go.m_Name); continue; }
+                FieldInfo f = c.GetType().GetField(kv[0]);
+                float[] xy = f.FieldType == typeof(Vector2) ? kv[1].Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
+                f.SetValue(c, xy != null ? new Vector2(xy[0], xy[1]) : Convert.ChangeType(kv[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            }
         }
 
         internal static void LogTo(bool error, string text)
