@@ -26,7 +26,23 @@ public class DlgReportOtherRole : MonoBehaviour
 
     void OnBtnCommit()
     {
-
+        // The reported role as the chat's report sends it, the indexes of the checked reasons
+        // and the typed reason.
+        JsonData data = new JsonData();
+        data["role"] = role.ToJsonData();
+        JsonData reasons = new JsonData();
+        reasons.SetJsonType(JsonType.Array);
+        for (int i = 0; i < togs.Length; i++)
+        {
+            if (togs[i].value)
+            {
+                reasons.Add(i);
+            }
+        }
+        data["reasons"] = reasons;
+        data["other"] = inputOtherReason.value;
+        WorldProxy.instance.SendDataToServer("ReportOther", data);
+        Destroy(gameObject);
     }
 
     // Update is called once per frame
