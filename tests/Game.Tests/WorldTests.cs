@@ -1,0 +1,163 @@
+using Xunit;
+
+namespace Game.Tests
+{
+	// The world jobs from the start: the server's dialogs, wild pets, reporting a role and the move
+	// pad (job 7), the world map and a second map (job 8), planting (25), fishing (26), GM commands (33).
+	public class WorldTests
+	{
+		// The map, after the login's news has come (a tap before it stops its load, and the server
+		// list then shows the news).
+		static TestProgram Start(string acc)
+		{
+			var program = new TestProgram();
+			program.WaitFor("Dlg/DlgMsg/labelMsg: News of the stand-in server");
+			program.EnterMap(acc);
+			return program;
+		}
+
+		[Fact]
+		public void ServerDialogsWildPetsReportAndMovePad()
+		{
+			using (var program = Start("world7"))
+			{
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOptions\",\"title\":\"Pick a starter\",\"opts\":[\"Leafkit\",\"Emberpup\"]}");
+				program.WaitFor("Dlg/DlgOptions/listOpts/1/labOpt: Emberpup");
+				int count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgOptions/listOpts/1", "tap Dlg/DlgOptions/btnOK");
+				Assert.Contains("\"sel\":1", program.WaitForPacket("DlgOptionsResp", count));
+
+				program.Run("tap UIMap/goContainer/goRightTop/btnMonsterInMap");
+				program.WaitForPacket("OnBtnMonsterInMap");
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgMonsterInMap\"}");
+				program.WaitFor("label  Dlg/DlgMonsterInMap/listMonster/wildpetinmapmeettype(Clone): 遇敌方式/条件: 草地");
+				program.Run("tap Dlg/DlgMonsterInMap/btnBack");
+
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgReportOtherRole\",\"param\":\"{\\\"s\\\":20001,\\\"t\\\":0,\\\"n\\\":\\\"Ash\\\"}\"}");
+				program.WaitFor("Dlg/DlgReportOtherRole/labTitle: 举报[Ash]");
+				count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgReportOtherRole/togs1", "type Dlg/DlgReportOtherRole/inputOtherReason spam",
+					"tap Dlg/DlgReportOtherRole/btnCommit");
+				string report = program.WaitForPacket("ReportOther", count);
+				Assert.Contains("\"s\":20001", report);
+				Assert.Contains("\"reasons\":[1],\"other\":\"spam\"", report);
+				Assert.DoesNotContain("DlgReportOtherRole", Host.Commands.Show());
+
+				// Holding the pad's down arrow walks down from 5,5 (the role's view may still be gliding in).
+				program.Run("hold UIMap/goContainer/PanelMoveCtrl/container/2down 1");
+				for (int i = 0; i < 100 && Host.Commands.Show().Contains("role 5,5\n"); i++)
+				{
+					program.Commands.Wait(0.05);
+				}
+				Assert.Matches("role 5,([6-9]|1[0-9])\n", Host.Commands.Show());
+			}
+		}
+
+		// The server moves the role to map m: the map's data; once it is loaded, the server stand-in
+		// enters the role at its place in role.json (5,5).
+		static void MoveToMap(TestProgram program, int m, string name)
+		{
+			int count = program.Server.Received.Count;
+			program.Server.Send("{\"proto\":\"MapSaveData\",\"map\":{\"mid\":" + m + ",\"iid\":1,\"nos\":1,\"prop\":{},\"npc\":[],\"area\":[],\"obj\":[]},"
+				+ "\"center\":{\"x\":5,\"y\":5}}");
+			program.WaitForPacket("MapLoaded", count);
+			program.WaitFor("map " + name + ": role 5,5\n");
+		}
+
+		[Fact]
+		public void WorldMapFliesToTheSecondMapAndBack()
+		{
+			using (var program = Start("world8"))
+			{
+				program.Run("tap UIMap/goContainer/mainBall", "tap Dlg/DlgMainMenu/btn6");
+				program.WaitFor("Dlg/DlgWorld/btnMyPos");
+				// The screen's centre is in Green Town's area, which touches Stonebrook's.
+				program.Run("tap Dlg/DlgWorld/dragObj 360 640");
+				program.WaitFor("Dlg/DlgWorldMapIntro/labIntro: A quiet town among green fields");
+				int count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgWorldMapIntro/Stonebrook", "tap Dlg/DlgWorldMapIntro/btnFly");
+				Assert.Contains("\"map\":2", program.WaitForPacket("WorldMapFly", count));
+
+				MoveToMap(program, 2, "Stonebrook");
+				MoveToMap(program, 1, "Green Town");
+			}
+		}
+
+		[Fact]
+		public void PlantsTheChosenBerryOnAnEmptyPlot()
+		{
+			using (var program = Start("world25"))
+			{
+				int me = program.Server.FindAccount("world25").Serial;
+				program.Server.Send("{\"proto\":\"MapPlant\",\"data\":[{\"m\":1,\"x\":5,\"y\":8,\"p\":0,\"t\":0,\"w\":0},{\"m\":1,\"x\":6,\"y\":8,\"p\":223001,\"t\":1700000000,\"w\":0}]}");
+				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":223001,\"dt\":0,\"cnt\":1}}");
+				program.TurnTapToMoveOn();
+				program.Run("tapcell 5 7");
+				program.WaitFor("role 5,7\n");
+				// Facing the empty plot with two berries: the choice of berry.
+				program.WaitFor("UIMap/goContainer/goNpcOperation/skill_9902");
+				program.Run("tap UIMap/goContainer/goNpcOperation/skill_9902");
+				string screen = program.WaitFor("Blue Berry");
+				string blue = screen.Substring(0, screen.IndexOf("Blue Berry"));
+				blue = blue.Substring(blue.LastIndexOf("NpcTalkOpt(Clone)"));
+				int count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgPlant/listView/" + blue.Substring(0, blue.IndexOf('/')) + "/btnOpt");
+				Assert.Contains("\"what\":223001", program.WaitForPacket("PlantAt", count));
+
+				// Planted, it grows: facing it again offers a look (9907) instead of planting.
+				program.Server.Send("{\"proto\":\"PlantData\",\"m\":1,\"x\":5,\"y\":8,\"p\":223001,\"t\":" + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3600) + ",\"w\":0}");
+				program.Run("tapcell 5 6");
+				program.WaitFor("role 5,6\n");
+				program.Commands.Wait(0.6);
+				program.Run("tapcell 5 7");
+				program.WaitFor("role 5,7\n");
+				program.WaitFor("UIMap/goContainer/goNpcOperation/skill_9907");
+			}
+		}
+
+		[Fact]
+		public void FishesInTheWaterWithTheChosenRod()
+		{
+			using (var program = Start("world26"))
+			{
+				int me = program.Server.FindAccount("world26").Serial;
+				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":231003,\"dt\":0,\"cnt\":1}}");
+				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":231004,\"dt\":0,\"cnt\":1}}");
+				program.TurnTapToMoveOn();
+				// Cells 2,9 to 3,10 are water: standing in it offers fishing.
+				program.Run("tapcell 3 9");
+				program.WaitFor("role 3,9\n");
+				program.WaitFor("UIMap/goContainer/goNpcOperation/skill_9910");
+				program.Run("tap UIMap/goContainer/goNpcOperation/skill_9910");
+				program.WaitFor("Dlg/DlgSelectFishTool/231004fish");
+				int count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgSelectFishTool/231004fish");
+				Assert.Contains("\"tool\":231004", program.WaitForPacket("Fish", count));
+
+				program.Server.Send("{\"proto\":\"Fishing\",\"s\":" + me + ",\"t\":0,\"n\":\"Hero\",\"tool\":231004}");
+				program.WaitFor("[Dlg/DlgFishing]");
+				program.Server.Send("{\"proto\":\"Fishing\",\"s\":" + me + ",\"t\":0,\"n\":\"Hero\",\"tool\":0}");
+				for (int i = 0; i < 40 && Host.Commands.Show().Contains("[Dlg/DlgFishing]"); i++)
+				{
+					program.Commands.Wait(0.05);
+				}
+				Assert.DoesNotContain("[Dlg/DlgFishing]", Host.Commands.Show());
+			}
+		}
+
+		[Fact]
+		public void GmCommandGoesToTheServer()
+		{
+			using (var program = Start("world33"))
+			{
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgGmCmd\"}");
+				program.WaitFor("Dlg/DlgGmCmd/inputCmd");
+				int count = program.Server.Received.Count;
+				// Fewer than two characters are not sent and the console stays.
+				program.Run("type Dlg/DlgGmCmd/inputCmd a");
+				program.Run("type Dlg/DlgGmCmd/inputCmd additem 4 2");
+				Assert.Contains("\"cmd\":\"additem 4 2\"", program.WaitForPacket("GmCmd", count));
+			}
+		}
+	}
+}
