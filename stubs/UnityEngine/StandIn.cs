@@ -744,7 +744,7 @@ namespace UnityEngine
                         if (arr == null || arr.Length == 0) arr = Array.CreateInstance(et, ArrayLength(c, f));
                         for (int i = 0; i < arr.Length; i++)
                             if (Object.IsNull(arr.GetValue(i) as Object)) arr.SetValue(MakeChild(go, ElementName(c, f, i), et, chain, FieldKey(c, f), c, i), i);
-                        Group(arr);
+                        Group(arr, FieldKey(c, f));
                         f.SetValue(c, arr);
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsFillable(ft.GetGenericArguments()[0]))
@@ -755,7 +755,7 @@ namespace UnityEngine
                         if (list == null) list = (IList)Activator.CreateInstance(ft);
                         if (list.Count == 0)
                             for (int i = 0, n = ArrayLength(c, f); i < n; i++) list.Add(MakeChild(go, ElementName(c, f, i), et, chain, FieldKey(c, f), c, i));
-                        Group(list);
+                        Group(list, FieldKey(c, f));
                         f.SetValue(c, list);
                     }
                 }
@@ -798,9 +798,11 @@ namespace UnityEngine
         static int groups = 100;   // groups up to 100 are left to prefabs.txt's "group=N"
 
         // The elements of one array field are one group, as the prefabs set NGUI's toggles (a
-        // dialog's tabs): each gets the array's own number in a public int field "group".
-        static void Group(IEnumerable elements)
+        // dialog's tabs): each gets the array's own number in a public int field "group", unless
+        // the field's line gives "group=N" (0: check boxes, each on its own).
+        static void Group(IEnumerable elements, string key)
         {
+            if (prefabList.TryGetValue(key, out string[] tokens) && tokens.Any(x => x.StartsWith("group="))) return;
             int id = ++groups;
             foreach (object o in elements)
             {
