@@ -22,7 +22,7 @@ namespace Game.Tests
 				program.WaitFor("labItemName: Red Berry");
 				program.WaitFor("labHaveCnt: 1");
 				int me = program.Server.FindAccount("berryuser1").Serial;
-				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":4,\"dt\":0,\"cnt\":0}}");
+				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":223002,\"dt\":0,\"cnt\":0}}");
 				Assert.DoesNotContain("Red Berry", program.WaitFor("labHaveCnt: 0"));
 			}
 		}

@@ -54,7 +54,7 @@ namespace Game.Tests
 				Open(program, "itemmarket1", "{\"proto\":\"ShowUI\",\"ui\":\"DlgItemMarket\"}");
 				program.WaitFor("label  Dlg/DlgItemMarket/labD: 1,000");
 				program.Server.Send("{\"proto\":\"ItemMarket\",\"data\":[{\"uid\":20001,\"id\":2,\"dt\":0,\"cnt\":10,\"pt\":990001,\"price\":50},"
-					+ "{\"uid\":20002,\"id\":4,\"dt\":0,\"cnt\":5,\"pt\":990002,\"price\":30}]}");
+					+ "{\"uid\":20002,\"id\":223002,\"dt\":0,\"cnt\":5,\"pt\":990002,\"price\":30}]}");
 				program.Run("tap Dlg/DlgItemMarket/btnBuy");
 				program.WaitFor("goSearch/labTotal: 搜到符合条件的商品共2件");
 
@@ -68,7 +68,7 @@ namespace Game.Tests
 				program.WaitFor("确定要以Diamonds单价30购买3个Red Berry吗?");
 				int count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgConfirm/btnOK");
-				Assert.Contains("\"id\":4,\"cnt\":3", program.WaitForPacket("ItemMarketBuy", count));
+				Assert.Contains("\"id\":223002,\"cnt\":3", program.WaitForPacket("ItemMarketBuy", count));
 			}
 		}
 

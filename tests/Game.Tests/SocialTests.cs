@@ -18,7 +18,7 @@ namespace Game.Tests
 			{
 				program.EnterMap("bounty1");
 				string offer = ",\"pt\":990001,\"price\":500,\"expire\":" + (Now() + 86400) + ",\"provider\":0,\"ts2\":0,\"ts3\":0,\"data\":\"\"}";
-				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOffer\",\"res\":[],\"offers\":[{\"guid\":\"of-1\",\"uid\":20001,\"target\":4,\"name\":\"Red Berry\"" + offer
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOffer\",\"res\":[],\"offers\":[{\"guid\":\"of-1\",\"uid\":20001,\"target\":223002,\"name\":\"Red Berry\"" + offer
 					+ ",{\"guid\":\"of-2\",\"uid\":20002,\"target\":2,\"name\":\"Basic Ball\"" + offer + "]}");
 				program.WaitFor("Dlg/DlgOffer/list/of-2/labName: Basic Ball");
 				program.Run("tap Dlg/DlgOffer/btnSearch");
@@ -26,7 +26,7 @@ namespace Game.Tests
 				program.Run("type Dlg/dlgmarketsearchitem/inputName Berry", "tap Dlg/dlgmarketsearchitem/btnOK");
 				program.WaitFor("Dlg/DlgOffer/goSearch/labTotal: 搜到符合条件的 1 个悬赏");
 
-				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOfferSet\",\"mode\":0,\"itemPool\":[4,1]}");
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOfferSet\",\"mode\":0,\"itemPool\":[223002,1]}");
 				program.WaitFor("toggle Dlg/DlgOfferSet/990001");
 				program.Run("tap Dlg/DlgOfferSet/990001", "tap Dlg/DlgOfferSet/btnSel");
 				program.WaitFor("Dlg/DlgSelect/btnOK");
