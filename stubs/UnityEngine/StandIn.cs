@@ -874,29 +874,31 @@ namespace UnityEngine
             string path = parts[0].Trim();
             if (path.StartsWith("each ")) path = path.Substring(5).Trim() + Math.Max(index, 0);
             foreach (string seg in path.Split('/'))
-            {
-                if (seg == "..") { at = at.m_Parent ?? at; continue; }
-                Transform h = at.m_Children.FirstOrDefault(x => x.m_GameObject.m_Name == seg);
-                if (h == null)
-                {
-                    GameObject hg = new GameObject(seg);
-                    Attach(hg, at);
-                    h = hg.m_Transform;
-                }
-                at = h;
-            }
-            if (parts.Length > 1)
-            {
-                string[] names = parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string n in names.Where(x => !x.Contains('=')))
-                {
-                    Type ht = FindComponentType(n);
-                    if (ht == null) Debug.LogError("prefabs.txt: no class " + n + " for holder " + spec);
-                    else if (!at.m_GameObject.m_Components.Any(x => ht.IsInstanceOfType(x))) Fill(AddComponentRaw(at.m_GameObject, ht), chain);
-                }
-                Assign(at.m_GameObject, names, null);
-            }
+                at = seg == ".." ? at.m_Parent ?? at : ChildNamed(at, seg).m_Transform;
+            if (parts.Length > 1) Dress(at.m_GameObject, parts[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries), chain, spec);
             return at;
+        }
+
+        // The child of at with that name, made where missing.
+        static GameObject ChildNamed(Transform at, string name)
+        {
+            GameObject c = at.m_Children.Select(x => x.m_GameObject).FirstOrDefault(x => x.m_Name == name);
+            if (c != null) return c;
+            c = new GameObject(name);
+            Attach(c, at);
+            return c;
+        }
+
+        // Gives go the components that tokens name (filled as a prefab's) and the values they set.
+        static void Dress(GameObject go, string[] tokens, List<Type> chain, string key)
+        {
+            foreach (string n in tokens.Where(x => !x.Contains('=')))
+            {
+                Type ct = FindComponentType(n);
+                if (ct == null) Debug.LogError("prefabs.txt: no class " + n + " for " + key);
+                else if (!go.m_Components.Any(x => ct.IsInstanceOfType(x))) Fill(AddComponentRaw(go, ct), chain);
+            }
+            Assign(go, tokens, null);
         }
 
         // "X/name: A B", where X is a prefab's path or "Class.field": the prefab's root (the field's
@@ -913,20 +915,8 @@ namespace UnityEngine
                 string[] tokens = prefabList.TryGetValue(sub, out string[] extra) ? extra : new string[0];
                 for (int i = 0; i < Math.Max(n, 1); i++)
                 {
-                    string cname = n < 0 ? name : name + i;
-                    GameObject c = go.m_Transform.m_Children.Select(x => x.m_GameObject).FirstOrDefault(x => x.m_Name == cname);
-                    if (c == null)
-                    {
-                        c = new GameObject(cname);
-                        Attach(c, go.m_Transform);
-                    }
-                    foreach (string cn in tokens.Where(x => !x.Contains('=')))
-                    {
-                        Type ct = FindComponentType(cn);
-                        if (ct == null) Debug.LogError("prefabs.txt: no class " + cn + " for " + sub);
-                        else if (!c.m_Components.Any(x => ct.IsInstanceOfType(x))) Fill(AddComponentRaw(c, ct), chain);
-                    }
-                    Assign(c, tokens, null);
+                    GameObject c = ChildNamed(go.m_Transform, n < 0 ? name : name + i);
+                    Dress(c, tokens, chain, sub);
                     Children(c, sub, chain);
                 }
             }
