@@ -9,10 +9,7 @@ namespace Game.Tests
 	{
 		static void OpenSetting(TestProgram program, int row)
 		{
-			program.WaitFor("button UIMap/goContainer/mainBall");
-			program.Run("tap UIMap/goContainer/mainBall");
-			program.WaitFor("Dlg/DlgMainMenu/btn9");
-			program.Run("tap Dlg/DlgMainMenu/btn9");
+			program.MenuButton(9);
 			program.WaitFor("Dlg/DlgSetting/list/dlgsetting_btn(Clone)#" + row);
 			program.Run("tap Dlg/DlgSetting/list/dlgsetting_btn(Clone)#" + row);
 		}

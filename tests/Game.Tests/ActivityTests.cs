@@ -18,7 +18,7 @@ namespace Game.Tests
 			{
 				program.EnterMap("contest1");
 				int me = program.Server.FindAccount("contest1").Serial;
-				PvpTests.MenuButton(program, 10);
+				program.MenuButton(10);
 				program.WaitForPacket("OnBtnAuthor");
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgCustomActivity\",\"title\":\"Catch contests\",\"cnt\":\"{0} contests\",\"data\":["
 					+ Contest("ca-1", "Leafkit hunt", 1) + "]}");

@@ -14,7 +14,7 @@ namespace Game.Tests
 				int me = program.Server.FindAccount("reader1").Serial;
 				program.Server.Send("{\"proto\":\"PetHistory\",\"data\":[{\"uid\":" + me + ",\"id\":1,\"dt\":0,\"d\":\"[{\\\"i\\\":0,\\\"s\\\":0,\\\"x\\\":0,\\\"t\\\":1797170000,\\\"m\\\":1}]\"},"
 					+ "{\"uid\":" + me + ",\"id\":2,\"dt\":0,\"d\":\"[]\"}]}");
-				PvpTests.MenuButton(program, 1);
+				program.MenuButton(1);
 				program.WaitFor("button Dlg/DlgHandbook/btnGlobal");
 				program.Run("tap Dlg/DlgHandbook/btnGlobal");
 				program.WaitFor("HandbookPetItem(Clone)#0/labName: Leafkit");

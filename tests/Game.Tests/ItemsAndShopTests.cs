@@ -13,10 +13,7 @@ namespace Game.Tests
 			using (var program = new TestProgram())
 			{
 				program.EnterMap("berryuser1");
-				program.WaitFor("button UIMap/goContainer/mainBall");
-				program.Run("tap UIMap/goContainer/mainBall");
-				program.WaitFor("Dlg/DlgMainMenu/btn2");
-				program.Run("tap Dlg/DlgMainMenu/btn2");
+				program.MenuButton(2);
 				program.WaitFor("Dlg/DlgItems/column3");
 				program.Run("tap Dlg/DlgItems/column3");
 				program.WaitFor("labItemName: Red Berry");

@@ -11,10 +11,7 @@ namespace Game.Tests
 			using (var program = new TestProgram())
 			{
 				program.EnterMap("petowner1");
-				program.WaitFor("button UIMap/goContainer/mainBall");
-				program.Run("tap UIMap/goContainer/mainBall");
-				program.WaitFor("Dlg/DlgMainMenu/btn0");
-				program.Run("tap Dlg/DlgMainMenu/btn0");
+				program.MenuButton(0);
 				program.WaitFor("goPetsParent/p#2/labName: Drizzlefin");
 				program.Run("tap Dlg/DlgPetsInBag/goPetsParent/p#0");
 				string screen = program.WaitFor("PetDetailInfo(Clone)/labPetName: Leafkit");
@@ -29,10 +26,7 @@ namespace Game.Tests
 			using (var program = new TestProgram())
 			{
 				program.EnterMap("itemuser1");
-				program.WaitFor("button UIMap/goContainer/mainBall");
-				program.Run("tap UIMap/goContainer/mainBall");
-				program.WaitFor("Dlg/DlgMainMenu/btn2");
-				program.Run("tap Dlg/DlgMainMenu/btn2");
+				program.MenuButton(2);
 				program.WaitFor("curItemCnt: x5");
 				program.Run("tap Dlg/DlgItems/itemList/iteminlist(Clone)/btnItem", "tap Dlg/DlgItems/itemList/iteminlist(Clone)/btnItem");
 				program.WaitFor("labWhat: What to do with Small Potion?");

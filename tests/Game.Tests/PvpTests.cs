@@ -6,15 +6,6 @@ namespace Game.Tests
 	// toplists of the map's button.
 	public class PvpTests
 	{
-		// Opens the main menu from the map and taps its button n.
-		internal static void MenuButton(TestProgram program, int n)
-		{
-			program.WaitFor("button UIMap/goContainer/mainBall");
-			program.Run("tap UIMap/goContainer/mainBall");
-			program.WaitFor("Dlg/DlgMainMenu/btn" + n);
-			program.Run("tap Dlg/DlgMainMenu/btn" + n);
-		}
-
 		static string Pet(string guid, int id, int uid, int pos, string owner)
 		{
 			return "{\"guid\":\"" + guid + "\",\"id\":" + id + ",\"idex\":0,\"sex\":0,\"sg\":0,\"skin\":0,\"tx\":0,\"v\":0,\"uid\":" + uid + ",\"pos\":" + pos
@@ -39,7 +30,7 @@ namespace Game.Tests
 				program.EnterMap("arena1");
 				int me = program.Server.FindAccount("arena1").Serial;
 				program.Server.Send("{\"proto\":\"PvpQuestMgr\",\"data\":[{\"uid\":" + me + ",\"id\":2,\"dt\":1},{\"uid\":" + me + ",\"id\":42,\"dt\":4}]}");
-				MenuButton(program, 7);
+				program.MenuButton(7);
 				program.WaitForPacket("OnBtnPvp");
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgPvp\",\"param\":\"2\"}");
 				program.WaitFor("Dlg/DlgPvp/pages2/labName: Hero");

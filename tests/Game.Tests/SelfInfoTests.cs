@@ -16,7 +16,7 @@ namespace Game.Tests
 				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":235011,\"dt\":0,\"cnt\":1}}");
 				program.Server.Send("{\"proto\":\"Medal\",\"data\":{\"uid\":" + me + ",\"id\":1,\"dt\":1797170000}}");
 				program.Server.Send("{\"proto\":\"Badge\",\"data\":{\"uid\":" + me + ",\"id\":101,\"dt\":1797170000}}");
-				PvpTests.MenuButton(program, 3);
+				program.MenuButton(3);
 				program.WaitFor("button Dlg/DlgSelfInfo/btnChenghao");
 
 				program.Run("tap Dlg/DlgSelfInfo/btnChenghao");

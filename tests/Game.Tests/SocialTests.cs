@@ -69,10 +69,7 @@ namespace Game.Tests
 			using (var program = new TestProgram())
 			{
 				program.EnterMap("friend1");
-				program.WaitFor("button UIMap/goContainer/mainBall");
-				program.Run("tap UIMap/goContainer/mainBall");
-				program.WaitFor("Dlg/DlgMainMenu/btn5");
-				program.Run("tap Dlg/DlgMainMenu/btn5");
+				program.MenuButton(5);
 				program.WaitFor("Dlg/DlgFriend/labCnt: 0/200");
 				program.Server.Send("{\"proto\":\"RoleCard\",\"roleid\":20001,\"data\":{\"id\":{\"s\":20001,\"t\":0,\"n\":\"Ash\"},\"sex\":0,\"ch\":1,\"last\":0,"
 					+ "\"lihui\":[0,0,0,0,0,0,0,0,0],\"pvp\":[],\"title\":0,\"ts\":" + Now() + ",\"badge\":2,\"gid\":\"g-1\",\"gname\":\"Leaf Club\",\"gicon\":100,\"gframe\":0}}");

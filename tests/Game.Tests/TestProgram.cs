@@ -122,13 +122,19 @@ namespace Game.Tests
 			WaitFor("map Green Town: role 5,5");
 		}
 
-		/// <summary>Turns tap-to-move on in the settings, as a player must before tapping the map.</summary>
-		public void TurnTapToMoveOn()
+		/// <summary>Opens the main menu from the map and taps its button n.</summary>
+		public void MenuButton(int n)
 		{
 			WaitFor("button UIMap/goContainer/mainBall");
 			Run("tap UIMap/goContainer/mainBall");
-			WaitFor("Dlg/DlgMainMenu/btn9");
-			Run("tap Dlg/DlgMainMenu/btn9");
+			WaitFor("Dlg/DlgMainMenu/btn" + n);
+			Run("tap Dlg/DlgMainMenu/btn" + n);
+		}
+
+		/// <summary>Turns tap-to-move on in the settings, as a player must before tapping the map.</summary>
+		public void TurnTapToMoveOn()
+		{
+			MenuButton(9);
 			WaitFor("Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");
 			Run("tap Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");
 			WaitFor("Dlg/DlgSettingSnd/labClickMove: 关");
