@@ -80,20 +80,20 @@ namespace Host
 		{
 			Frame();
 			Frame();
-			string[] a = arg.Split(' ');
-			GameObject go = FindPath(a[0]);
+			GameObject go = FindPathIn(arg, out string rest);
+			string[] a = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (go == null)
 			{
-				return "no object " + a[0] + "\n";
+				return "no object " + arg + "\n";
 			}
 			Vector2? pos = null;
-			if (a.Length >= 3)
+			if (a.Length >= 2)
 			{
-				pos = new Vector2(Convert.ToSingle(a[1]), Convert.ToSingle(a[2]));
+				pos = new Vector2(Convert.ToSingle(a[0]), Convert.ToSingle(a[1]));
 			}
 			bool done = NGUIStandIn.Tap(go, pos);
 			Frame();
-			return done ? string.Empty : "not tappable: " + a[0] + "\n";
+			return done ? string.Empty : "not tappable: " + arg + "\n";
 		}
 
 		/// <summary>Presses the object at path, runs frames for the seconds, then releases it.</summary>
@@ -101,13 +101,12 @@ namespace Host
 		{
 			Frame();
 			Frame();
-			string[] a = arg.Split(' ');
-			GameObject go = FindPath(a[0]);
+			GameObject go = FindPathIn(arg, out string rest);
 			if (!NGUIStandIn.Press(go, true))
 			{
-				return "not tappable: " + a[0] + "\n";
+				return "not tappable: " + arg + "\n";
 			}
-			Wait(a.Length > 1 ? Convert.ToDouble(a[1]) : 1);
+			Wait(rest.Length > 0 ? Convert.ToDouble(rest) : 1);
 			NGUIStandIn.Press(go, false);
 			Frame();
 			return string.Empty;
@@ -138,15 +137,33 @@ namespace Host
 		{
 			Frame();
 			Frame();
-			string[] a = arg.Split(new[] { ' ' }, 2);
-			GameObject go = FindPath(a[0]);
+			GameObject go = FindPathIn(arg, out string text);
 			if (go == null)
 			{
-				return "no object " + a[0] + "\n";
+				return "no object " + arg + "\n";
 			}
-			NGUIStandIn.Type(go, a.Length > 1 ? a[1] : string.Empty);
+			NGUIStandIn.Type(go, text);
 			Frame();
 			return string.Empty;
+		}
+
+		/// <summary>
+		/// The object named by the longest part of arg before a space (a path may hold spaces) that
+		/// FindPath finds; rest: what follows it, less the space.
+		/// </summary>
+		static GameObject FindPathIn(string arg, out string rest)
+		{
+			for (int cut = arg.Length; cut > 0; cut = arg.LastIndexOf(' ', cut - 1))
+			{
+				GameObject go = FindPath(arg.Substring(0, cut));
+				if (go != null)
+				{
+					rest = cut < arg.Length ? arg.Substring(cut + 1) : string.Empty;
+					return go;
+				}
+			}
+			rest = string.Empty;
+			return null;
 		}
 
 		/// <summary>

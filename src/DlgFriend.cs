@@ -70,6 +70,10 @@ public class DlgFriend : MonitorBase
 
 	private void OnFriend(WorldEvent oneEvent)
 	{
+		if(curPage == 0)
+		{
+			Refresh();
+		}
 	}
 
 	private void OnRoleCard(WorldEvent oneEvent)

@@ -119,7 +119,7 @@ public partial class GameServer
     {
         res = "OK", game_ver = GameVer, res_ver = verRes, data_ver = verData, news = ReadOr(NewsFile, ""),
         update_url = $"http://127.0.0.1:{HttpPort}/dl/", pkg_url = $"http://127.0.0.1:{HttpPort}/pkg",
-        server_list = new[] { new { name = "stand-in server", id = "1", state = "1" } },
+        server_list = new[] { new { name = "stand-in server", id = "1", state = "1" }, new { name = "stand-in server 2", id = "2", state = "1" } },
     };
 
     /// <summary>service is the TCP address; the client takes its channel from the port's last two digits.</summary>

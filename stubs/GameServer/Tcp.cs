@@ -67,11 +67,27 @@ public partial class GameServer
     }
 
     /// <summary>The packets of role.json in order: all but EnterMap at login (the last being MapSaveData),
-    /// the EnterMap ones after MapLoaded. "$serial", "$name" and "$visual" become the role's values.</summary>
+    /// the EnterMap ones after MapLoaded, on the map (and at the center) of the last MapSaveData sent.
+    /// "$serial", "$name" and "$visual" become the role's values.</summary>
     void SendRolePackets(Session s, bool enterMap)
     {
         foreach (var (proto, json) in rolePackets)
-            if ((proto == "EnterMap") == enterMap) s.SendText(Fill(json, s.Account));
+            if ((proto == "EnterMap") == enterMap) s.SendText(enterMap ? EnterAt(Fill(json, s.Account), s.MapSave) : Fill(json, s.Account));
+    }
+
+    static string EnterAt(string json, JsonNode save)
+    {
+        JsonNode p = JsonNode.Parse(json), map = save?["map"], center = save?["center"];
+        if (map == null) return json;
+        p["pos"]["m"] = map["mid"]?.DeepClone();
+        p["pos"]["i"] = map["iid"]?.DeepClone();
+        if (center != null)
+            foreach (var at in new[] { p["pos"], p["move"] })
+            {
+                at["x"] = center["x"]?.DeepClone();
+                at["y"] = center["y"]?.DeepClone();
+            }
+        return p.ToJsonString(JsonOpts);
     }
 
     static string Fill(string json, Account a) => json
@@ -87,6 +103,8 @@ class Session
     readonly TcpClient client;
     readonly NetworkStream stream;
     public Account Account;
+    /// <summary>The last MapSaveData sent: the map the role enters after MapLoaded.</summary>
+    public JsonNode MapSave;
 
     public Session(GameServer server, TcpClient client)
     {
@@ -126,6 +144,7 @@ class Session
 
     public void SendText(string json)
     {
+        if (GameServer.ProtoOf(json) == "MapSaveData") MapSave = JsonNode.Parse(json);
         var ms = new MemoryStream();
         using (var gz = new GZipStream(ms, CompressionLevel.Fastest, leaveOpen: true))
             gz.Write(Encoding.UTF8.GetBytes(json));

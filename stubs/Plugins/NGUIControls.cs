@@ -67,8 +67,12 @@ public class UIToggle : UIWidgetContainer
 
     public bool value { get { return mValue; } set { Set(value, true); } }
 
-    void Awake() { all.Add(this); }
+    bool startsOn;
+
+    void Awake() { all.Add(this); startsOn = mValue; }
     void OnDestroy() { all.Remove(this); }
+    // A toggle saved on tells its listeners at its start, as NGUI's does.
+    void Start() { if (startsOn && mValue) { mValue = false; Set(true, true); } }
 
     // Turning one on turns the others of its group off first; each one that changes fires its
     // onChange when notify is set.

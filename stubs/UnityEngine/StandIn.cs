@@ -922,15 +922,18 @@ namespace UnityEngine
             }
         }
 
-        // "field=value" sets that field of the object's component that has it, as the editor saves
-        // it: a number, a text or "x,y" for a Vector2; for an event list (onClick, onPress, ..) it
-        // wires that event to the method of the script (owner) whose field made the object.
+        // "field=value" sets that field (public or [SerializeField]) of the object's component that
+        // has it, as the editor saves it: a number, a text or "x,y" for a Vector2; for an event list
+        // (onClick, onPress, ..) it wires that event to the method of the script (owner) whose field
+        // made the object. "active=false" saves the object itself inactive.
         static void Assign(GameObject go, string[] tokens, Component owner)
         {
+            const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (string[] kv in tokens.Where(x => x.Contains('=')).Select(x => x.Split(new[] { '=' }, 2)))
             {
-                Component c = go.m_Components.FirstOrDefault(x => x.GetType().GetField(kv[0]) != null);
-                FieldInfo f = c == null ? null : c.GetType().GetField(kv[0]);
+                if (kv[0] == "active") { go.m_ActiveSelf = bool.Parse(kv[1]); continue; }
+                Component c = go.m_Components.FirstOrDefault(x => x.GetType().GetField(kv[0], fields) != null);
+                FieldInfo f = c == null ? null : c.GetType().GetField(kv[0], fields);
                 if (f == null) { Debug.LogError("prefabs.txt: no field " + kv[0] + " on " + go.m_Name); continue; }
                 if (f.GetValue(c) is IList list && owner is MonoBehaviour)
                 {

@@ -80,8 +80,8 @@ namespace Game.Tests
 				program.WaitFor("Dlg/DlgChannel/labTitle: 当前频道 " + other);
 
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgServerList\"}");
-				program.WaitFor("Dlg/DlgServerList/listChannel/ChannelItem(Clone)/labText: stand-in server");
-				program.Run("tap Dlg/DlgServerList/listChannel/ChannelItem(Clone)");
+				program.WaitFor("Dlg/DlgServerList/listChannel/ChannelItem(Clone)#1/labText: stand-in server 2");
+				program.Run("tap Dlg/DlgServerList/listChannel/ChannelItem(Clone)#1");
 				program.WaitFor("Dlg/DlgEnterGame/btnEnter");
 
 				program.Run("tap Dlg/DlgChannel/btnBack", "tap Dlg/DlgSetting/list/dlgsetting_btn(Clone)#0");

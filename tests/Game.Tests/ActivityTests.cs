@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Catch contests (main menu btn10), their detail and creation; a fight record and the base logs.
+	// Catch contests (main menu btn10), their detail with its rule and award tips, and creation; a fight record and the base logs.
 	public class ActivityTests
 	{
 		static string Contest(string guid, string name, int pt)
@@ -31,6 +31,10 @@ namespace Game.Tests
 
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgCustomActivityInfo\",\"info\":" + Contest("ca-3", "Open hunt", 0) + "}");
 				program.WaitFor("Dlg/DlgCustomActivityInfo/labPet: Leafkit");
+				program.Run("tap Dlg/DlgCustomActivityInfo/btnRule");
+				program.WaitFor("labelMsg: The pet caught with the highest total of individual values wins.");
+				program.Run("tap Dlg/DlgCustomActivityInfo/btnMode");
+				program.WaitFor("labelMsg: The winner takes the whole award.");
 				program.Run("tap Dlg/DlgCustomActivityInfo/btnCancel");
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgCustomActivityCreate\"}");
 				program.WaitFor("Dlg/DlgCustomActivityCreate/labPet: Leafkit");

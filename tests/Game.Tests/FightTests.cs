@@ -145,23 +145,28 @@ namespace Game.Tests
 			}
 		}
 
-		// The list opens the picked pet; the one on the field cannot be swapped in; the toggles switch pets.
+		// The list opens the picked pet; the one on the field cannot be swapped in; the toggles switch pets,
+		// and a pet with two moves hides the moves of one with four (in both panels).
 		[Fact]
 		public void SwappingSendsThePetChosenInThePicker()
 		{
 			using (var program = new TestProgram())
 			{
 				int me = Enter(program, "swapper1");
-				StartWildFight(program, me, "", Pet("pet-1", 1, me, 1, 2), Pet("pet-2", 2, me, 3, 4), Pet("pet-3", 3, me, 5, 6));
+				StartWildFight(program, me, "", Pet("pet-1", 1, me, 1, 2, 3, 4), Pet("pet-2", 2, me, 3, 4), Pet("pet-3", 3, me, 5, 6));
 				program.Run("tap Dlg/PanelFight/btnPet");
 				program.Server.Send("{\"proto\":\"BtnChangePetResp\",\"resp\":0,\"msg\":\"\"}");
 				program.WaitFor("goPetsParent/p#2/labName: Drizzlefin");
 				program.Run("tap Dlg/Fight/DlgFight_SelPet/goPetsParent/p#1");
 				Assert.Contains("button Dlg/Fight/DlgFight_SelPet2/btnChangePet", program.WaitFor("panelNormal/labName: Emberpup"));
 				program.Run("tap Dlg/Fight/DlgFight_SelPet2/0");
-				Assert.DoesNotContain("btnChangePet", program.WaitFor("panelNormal/labName: Leafkit"));
+				Assert.DoesNotContain("btnChangePet", program.WaitFor("panelNormal/skills3/container/labName: Spark Spit"));
 				program.Run("tap Dlg/Fight/DlgFight_SelPet2/2");
-				program.WaitFor("panelNormal/labName: Drizzlefin");
+				Assert.DoesNotContain("panelNormal/skills2", program.WaitFor("panelNormal/skills1/container/labName: Dash"));
+				program.Run("tap Dlg/Fight/DlgFight_SelPet2/btnDetail", "tap Dlg/Fight/DlgFight_SelPet2/0");
+				program.WaitFor("panelDetail/skills3/goContainer/labSkillName: Spark Spit");
+				program.Run("tap Dlg/Fight/DlgFight_SelPet2/2");
+				Assert.DoesNotContain("panelDetail/skills2", program.WaitFor("panelDetail/skills1/goContainer/labSkillName: Dash"));
 				int count = program.Server.Received.Count;
 				program.Run("tap Dlg/Fight/DlgFight_SelPet2/btnChangePet");
 				Assert.Contains("\"a\":1,\"p\":\"\",\"t\":0,\"j\":{\"pet\":\"pet-3\"}", program.WaitForPacket("FightAction", count));

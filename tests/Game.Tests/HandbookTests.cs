@@ -2,7 +2,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The handbook (main menu btn1): a pet's detail with its six stats, and a search for caught pets.
+	// The handbook (main menu btn1): a pet's detail with its six stats and its place on the world map, an unknown pet,
+	// and a search for caught pets.
 	public class HandbookTests
 	{
 		[Fact]
@@ -21,6 +22,17 @@ namespace Game.Tests
 				program.Run("tap Dlg/DlgHandbookGlobal/listPet/HandbookPetItem(Clone)#0");
 				string screen = program.WaitFor("Dlg/DlgHandbookDetail/lab6D5: 45");
 				Assert.Contains("Dlg/DlgHandbookDetail/lab6D3: 65", screen);
+				// Leafkit lives in Green Town: the world map marks it.
+				program.Run("tap Dlg/DlgHandbookDetail/btnLocation");
+				program.WaitFor("button Dlg/DlgWorld/btnMyPos");
+				for (int i = 0; i < 100 && Host.Commands.FindPath("Dlg/DlgWorld/dragObj/worldmap(Clone)/petLocationInMap(Clone)") == null; i++)
+				{
+					program.Commands.Wait(0.05);
+				}
+				Assert.NotNull(Host.Commands.FindPath("Dlg/DlgWorld/dragObj/worldmap(Clone)/petLocationInMap(Clone)"));
+				// Emberpup, met with no record, is shown as unknown.
+				program.Run("tap Dlg/DlgWorld/btnBack", "tap Dlg/DlgHandbookDetail/detail/btnDown");
+				program.WaitFor("Dlg/DlgHandbookDetail/detail/labName: Unknown pet");
 				program.Run("tap Dlg/DlgHandbookDetail/detail/btnBack", "tap Dlg/DlgHandbookGlobal/btnSearch");
 
 				program.WaitFor("HandbookSearchItem(Clone)#7/labSearchTitle: Caught");

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Choosing a pet for the server, breeding two parents, and an egg from hatching to its pet.
+	// Choosing a pet for the server, the team manager, breeding two parents, and an egg from hatching to its pet.
 	public class PetsAndEggsTests
 	{
 		const string Child = "\"child\":{\"guid\":\"egg-child\",\"id\":3,\"idex\":0,\"sex\":1,\"sg\":0,\"skin\":0,\"tx\":0,\"v\":0,\"uid\":0,\"pos\":0,\"name\":\"\","
@@ -23,6 +23,26 @@ namespace Game.Tests
 				string packet = program.WaitForPacket("ChoosePet", count);
 				Assert.Contains("\"pet\":\"pet-2\"", packet);
 				Assert.Contains("\"cb\":\"heal\"", packet);
+			}
+		}
+
+		// The team manager: team 2 of the server's five is empty; a pet that leaves team 1 empties its slot.
+		[Fact]
+		public void TheTeamManagerSwitchesTeamsAndEmptiesTheSlotOfAPetThatLeaves()
+		{
+			using (var program = new TestProgram())
+			{
+				program.EnterMap("coach1");
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgTeamMgr\",\"tid\":1,\"param\":\"\"}");
+				program.WaitFor("Dlg/DlgTeamMgr/petsInTeam/peticoninteammgr(Clone)#2/container/labLv: Lv.5");
+				program.Run("tap Dlg/DlgTeamMgr/btnTeamNext");
+				Assert.DoesNotContain("petsInTeam/peticoninteammgr(Clone)#0/container", program.WaitFor("Dlg/DlgTeamMgr/labTeamId: 队伍2"));
+				program.Run("tap Dlg/DlgTeamMgr/btnTeamPrev");
+				program.WaitFor("Dlg/DlgTeamMgr/petsInTeam/peticoninteammgr(Clone)#2/container/labLv: Lv.5");
+				int count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgTeamMgr/btnAdd");
+				Assert.Contains("\"pets\":[\"pet-2\",\"pet-3\"]", program.WaitForPacket("SetTeam", count));
+				Assert.DoesNotContain("petsInTeam/peticoninteammgr(Clone)#2/container", Host.Commands.Show());
 			}
 		}
 

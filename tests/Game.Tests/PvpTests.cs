@@ -1,8 +1,9 @@
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
 {
-	// The arena hub (main menu btn7) with its pages, quests, records, toplist, team and shop; the
+	// The arena hub (main menu btn7) with its pages, activities, quests, records, replays, rules, toplist, team and shop; the
 	// toplists of the map's button.
 	public class PvpTests
 	{
@@ -22,6 +23,15 @@ namespace Game.Tests
 				+ "\"data\":[{\"fighters\":[{\"team\":[" + Pet("pet-1", 1, me, 0, "Hero") + "]},{\"team\":[" + Pet("e-1", 2, 20001, 1, "Ash") + "]}]}]}";
 		}
 
+		// An activity of the list: its info as a JSON row, open from yesterday to tomorrow.
+		static string Activity(int id, string name, int cost)
+		{
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			return "{\"id\":" + id + ",\"name\":[\"" + name + "\"],\"desc\":[\"Win 12\"],\"intro\":[\"" + name + " intro\"],\"res\":[\"\",\"\"],"
+				+ "\"tsBegin\":" + (now - 86400) + ",\"tsEnd\":" + (now + 86400) + ",\"cost\":" + cost + ",\"boxs\":[" + string.Join(",", Enumerable.Repeat("1", 13))
+				+ "],\"awards\":[" + string.Join(",", Enumerable.Repeat("\"990001\",\"10\"", 12)) + "]}";
+		}
+
 		[Fact]
 		public void ArenaHubShowsItsPagesQuestsRecordsToplistTeamAndShop()
 		{
@@ -34,10 +44,35 @@ namespace Game.Tests
 				program.WaitForPacket("OnBtnPvp");
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgPvp\",\"param\":\"2\"}");
 				program.WaitFor("Dlg/DlgPvp/pages2/labName: Hero");
+				// The hub turns to the page that param names 0.2 seconds after it opens.
+				program.Run("wait 0.3");
 				program.Run("tap Dlg/DlgPvp/1");
 				program.WaitFor("button Dlg/DlgPvp/pages1/btnInfo");
 				program.Run("tap Dlg/DlgPvp/2");
 				program.WaitFor("button Dlg/DlgPvp/pages2/btnTask");
+
+				// The activities: a free one under way (one loss) and a paid one not joined, which opens its info.
+				program.Server.Send("{\"proto\":\"ActivityDataMgr\",\"data\":[{\"uid\":" + me + ",\"id\":1,\"dt\":1797100000,\"win\":2,\"lose\":1,\"reset\":0,\"award\":0,\"final\":0}]}");
+				int count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgPvp/0");
+				program.WaitForPacket("PvpActivityList", count);
+				program.Server.Send("{\"proto\":\"PvpActivityList\",\"info\":\"{\\\"pool\\\":[" + (Activity(1, "Spring Cup", 0) + "," + Activity(2, "Winter Cup", 100)).Replace("\"", "\\\"") + "]}\"}");
+				Assert.Contains("prefabpvpactivity(Clone)#0/labWinTimes: 2", program.WaitFor("prefabpvpactivity(Clone)#1/goTitle/labTitle: Winter Cup"));
+				program.Run("tap Dlg/DlgPvp/pages0/list/prefabpvpactivity(Clone)#1");
+				program.WaitFor("dlg/dlgpvp_activityInfo/labIntro: Winter Cup intro");
+				program.Run("tap dlg/dlgpvp_activityInfo/sprBoxFrame", "tap dlg/dlgpvp_activityInfo/btnBgClose", "tap Dlg/DlgPvp/2");
+
+				// The replays of arena 1, then arena 2; the rules.
+				program.WaitFor("button Dlg/DlgPvp/pages2/btnVideo");
+				program.Run("tap Dlg/DlgPvp/pages2/btnVideo");
+				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Rook");
+				count = program.Server.Received.Count;
+				program.Run("tap Dlg/DlgPvp_TV/btnRight");
+				Assert.Contains("\"arena\":2", program.WaitForPacket("PvpLoadRecord", count));
+				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Bron");
+				program.Run("tap Dlg/DlgPvp_TV/btnClose", "tap Dlg/DlgPvp/pages2/btnRule");
+				program.WaitFor("dlg/dlgintro/labIntro: Win arena fights to earn cups.");
+				program.Run("tap dlg/dlgintro/btnClose");
 
 				program.Run("tap Dlg/DlgPvp/pages2/btnTask");
 				string screen = program.WaitFor("PvpQuest_Item(Clone)#0/labQuestContent: Win 3 arena fights.");
@@ -48,12 +83,12 @@ namespace Game.Tests
 				program.WaitFor("MyFightRecordItem(Clone)/labStarVs: 3 - 1");
 				program.Run("tap Dlg/DlgPvp_Record/btnClose", "tap Dlg/DlgPvp/pages2/btnToplist");
 				program.Server.Send("{\"proto\":\"toplist\",\"cur\":1,\"data\":{\"season\":20261213,\"list\":[{\"uid\":20001,\"rank\":1,\"cup\":1500,\"name\":\"Ash\",\"gname\":\"Red\",\"lrank\":2}]}}");
-				program.WaitFor("pvptoplistitem(Clone)/labName: Ash");
+				Assert.Contains("Dlg/DlgPvp_toplist/tabName0: [2F596CFF]玩家", program.WaitFor("pvptoplistitem(Clone)/labName: Ash"));
 				program.Run("tap Dlg/DlgPvp_toplist/list/pvptoplistitem(Clone)", "tap Dlg/DlgPvp_toplist/btnClose");
 
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgPvp_Team\"}");
 				program.WaitFor("button Dlg/DlgPvp_Team/btnSetCurTeam");
-				int count = program.Server.Received.Count;
+				count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgPvp_Team/btnSetCurTeam");
 				Assert.Contains("\"team\":3", program.WaitForPacket("PvpSetTeam", count));
 				program.Run("tap Dlg/DlgPvp_Team/btnBack");

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// DlgReg's checks before anything is sent to the account server.
+	// DlgReg's info buttons, and its checks before anything is sent to the account server.
 	public class RegisterRulesTests
 	{
 		[Fact]
@@ -13,6 +13,10 @@ namespace Game.Tests
 				program.WaitFor("Dlg/DlgLogin/btnReg");
 				program.Run("tap Dlg/DlgLogin/btnReg");
 				program.WaitFor("Dlg/DlgReg/btnReg");
+				program.Run("tap Dlg/DlgReg/btnPhoneInfo");
+				program.WaitFor("labelMsg: The phone number lets you reset your password");
+				program.Run("tap Dlg/DlgReg/btnActiveCodeInfo");
+				program.WaitFor("labelMsg: Got an invitation code from a friend?");
 				program.Run("type Dlg/DlgReg/inputName rules1", "type Dlg/DlgReg/inputPass pass1234",
 					"type Dlg/DlgReg/inputPass2 pass9999", "tap Dlg/DlgReg/btnReg");
 				program.WaitFor("labelMsg: 请仔细阅读并同意用户协议");

@@ -40,6 +40,12 @@ namespace Game.Tests
 				program.WaitFor("fameitem(Clone)#1/labName: Blue Harbor");
 				program.Run("tap Dlg/DlgFame/btnBack", "tap Dlg/DlgSelfInfo/btnHuizhang");
 				program.WaitFor("Dlg/DlgHuiZhang/labName: Leaf Badge");
+				// Any slot of the box shows its badge; one slot is selected at a time.
+				string slot = "Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)#0/badgeParent/BadgeInBox(Clone)#";
+				program.Run("tap " + slot + "2/tog");
+				program.WaitFor("Dlg/DlgHuiZhang/labName: Spark Badge");
+				program.Run("tap " + slot + "0/tog");
+				Assert.Contains(slot + "2/tog [ ]", program.WaitFor(slot + "0/tog [x]"));
 			}
 		}
 	}

@@ -27,7 +27,7 @@ namespace Game.Tests
 				program.WaitFor("Dlg/DlgOffer/goSearch/labTotal: 搜到符合条件的 1 个悬赏");
 
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOfferSet\",\"mode\":0,\"itemPool\":[223002,1]}");
-				program.WaitFor("toggle Dlg/DlgOfferSet/990001");
+				program.WaitFor("toggle Dlg/DlgOfferSet/990002 [x]");
 				program.Run("tap Dlg/DlgOfferSet/990001", "tap Dlg/DlgOfferSet/btnSel");
 				program.WaitFor("Dlg/DlgSelect/btnOK");
 				program.Run("tap Dlg/DlgSelect/listView/dlgselect_item(Clone)#0/btn", "tap Dlg/DlgSelect/btnOK");
@@ -75,10 +75,16 @@ namespace Game.Tests
 					+ "\"lihui\":[0,0,0,0,0,0,0,0,0],\"pvp\":[],\"title\":0,\"ts\":" + Now() + ",\"badge\":2,\"gid\":\"g-1\",\"gname\":\"Leaf Club\",\"gicon\":100,\"gframe\":0}}");
 				program.Server.Send("{\"proto\":\"FriendMgr\",\"data\":[{\"uid\":10001,\"id\":20001,\"dt\":0}]}");
 				program.WaitFor("Dlg/DlgFriend/list/FriendItem20001/labName: Ash");
+				// A friend the server adds shows on the open page.
+				program.Server.Send("{\"proto\":\"Friend\",\"data\":{\"uid\":10001,\"id\":20003,\"dt\":0}}");
+				Assert.Contains("button Dlg/DlgFriend/list/FriendItem20003", program.WaitFor("Dlg/DlgFriend/labCnt: 2/200"));
 				program.Run("tap Dlg/DlgFriend/list/FriendItem20001");
 				program.WaitFor("prefabpopupmenuitem(Clone)#0/labMenu: 查看信息");
 				program.Run("tap Dlg/PopupMenu/sprBg/prefabpopupmenuitem(Clone)#0/btnMenu");
-				program.WaitFor("Dlg/DlgRoleCard/labGuild: Leaf Club");
+				// The card shows only the buttons its json names: none here; the embedded preview has no back button.
+				string card = program.WaitFor("Dlg/DlgRoleCard/labGuild: Leaf Club");
+				Assert.DoesNotContain("_btn", card);
+				Assert.DoesNotContain("clothPreview/btnBack", card);
 				program.Run("tap Dlg/DlgRoleCard/btnClose", "tap Dlg/DlgFriend/btnBack", "tap Dlg/DlgMainMenu/btnBack");
 
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgStudents\"}");

@@ -21,8 +21,11 @@ namespace Game.Tests
 				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgOptions\",\"title\":\"Pick a starter\",\"opts\":[\"Leafkit\",\"Emberpup\"]}");
 				program.WaitFor("Dlg/DlgOptions/listOpts/1/labOpt: Emberpup");
 				int count = program.Server.Received.Count;
-				program.Run("tap Dlg/DlgOptions/listOpts/1", "tap Dlg/DlgOptions/btnOK");
-				Assert.Contains("\"sel\":1", program.WaitForPacket("DlgOptionsResp", count));
+				// The options are one choice: ticking one unticks the other.
+				program.Run("tap Dlg/DlgOptions/listOpts/1", "tap Dlg/DlgOptions/listOpts/0");
+				program.WaitFor("toggle Dlg/DlgOptions/listOpts/1 [ ]");
+				program.Run("tap Dlg/DlgOptions/btnOK");
+				Assert.Contains("\"sel\":0", program.WaitForPacket("DlgOptionsResp", count));
 
 				program.Run("tap UIMap/goContainer/goRightTop/btnMonsterInMap");
 				program.WaitForPacket("OnBtnMonsterInMap");
@@ -51,14 +54,14 @@ namespace Game.Tests
 		}
 
 		// The server moves the role to map m: the map's data; once it is loaded, the server stand-in
-		// enters the role at its place in role.json (5,5).
-		static void MoveToMap(TestProgram program, int m, string name)
+		// enters the role on that map at its center x,y.
+		static void MoveToMap(TestProgram program, int m, string name, int x, int y)
 		{
 			int count = program.Server.Received.Count;
 			program.Server.Send("{\"proto\":\"MapSaveData\",\"map\":{\"mid\":" + m + ",\"iid\":1,\"nos\":1,\"prop\":{},\"npc\":[],\"area\":[],\"obj\":[]},"
-				+ "\"center\":{\"x\":5,\"y\":5}}");
+				+ "\"center\":{\"x\":" + x + ",\"y\":" + y + "}}");
 			program.WaitForPacket("MapLoaded", count);
-			program.WaitFor("map " + name + ": role 5,5\n");
+			program.WaitFor("map " + name + ": role " + x + "," + y + "\n");
 		}
 
 		[Fact]
@@ -72,11 +75,18 @@ namespace Game.Tests
 				program.Run("tap Dlg/DlgWorld/dragObj 360 640");
 				program.WaitFor("Dlg/DlgWorldMapIntro/labIntro: A quiet town among green fields");
 				int count = program.Server.Received.Count;
-				program.Run("tap Dlg/DlgWorldMapIntro/Stonebrook", "tap Dlg/DlgWorldMapIntro/btnFly");
+				program.Run("tap Dlg/DlgWorldMapIntro/Green Town", "tap Dlg/DlgWorldMapIntro/Stonebrook", "tap Dlg/DlgWorldMapIntro/btnFly");
 				Assert.Contains("\"map\":2", program.WaitForPacket("WorldMapFly", count));
 
-				MoveToMap(program, 2, "Stonebrook");
-				MoveToMap(program, 1, "Green Town");
+				MoveToMap(program, 2, "Stonebrook", 4, 6);
+				// The role is on map 2: setting the fly point names it.
+				program.Server.Send("{\"proto\":\"Prop\",\"prop\":\"FlyPos\",\"val\":\"{\\\"m\\\":1,\\\"i\\\":1,\\\"x\\\":6,\\\"y\\\":6,\\\"h\\\":3}\"}");
+				program.Server.Send("{\"proto\":\"ShowUI\",\"ui\":\"DlgTeleport\",\"param\":\"FlyPos\"}");
+				program.WaitFor("Dlg/DlgTeleport/btnSet");
+				program.Run("tap Dlg/DlgTeleport/btnSet");
+				program.WaitFor("修改为当前位置【Stonebrook】");
+				program.Run("tap Dlg/DlgConfirm/btnCancel", "tap Dlg/DlgTeleport/btnClose");
+				MoveToMap(program, 1, "Green Town", 5, 5);
 			}
 		}
 
