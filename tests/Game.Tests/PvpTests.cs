@@ -64,7 +64,9 @@ namespace Game.Tests
 
 				// The replays of arena 1, then arena 2; the rules.
 				program.WaitFor("button Dlg/DlgPvp/pages2/btnVideo");
+				count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgPvp/pages2/btnVideo");
+				Assert.Contains("\"arena\":1", program.WaitForPacket("PvpLoadRecord", count));
 				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Rook");
 				count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgPvp_TV/btnRight");
