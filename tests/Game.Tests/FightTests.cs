@@ -76,7 +76,9 @@ namespace Game.Tests
 				Assert.NotNull(program.Server.WaitFor("OnBtnFight", 5000, count));
 
 				program.Server.Send("{\"proto\":\"BtnFightResp\",\"resp\":0,\"msg\":\"\"}");
-				string screen = program.WaitFor("SkillInPetDetail(Clone)#0");
+				string screen = program.WaitFor("SkillInPetDetail(Clone)#1/goContainer/labSkillName: Stare");
+				// The empty slots hide their info and labels.
+				Assert.DoesNotContain("SkillInPetDetail(Clone)#2/", screen);
 				string skill = screen.Split('\n').First(l => l.Contains("SkillInPetDetail(Clone)#0")).Trim().Split(' ').Last();
 				program.Run("tap " + skill.Substring(0, skill.IndexOf("#0") + 2));
 				Assert.Contains("\"sk\":1", program.Server.WaitFor("OnSelSkill", 5000, count));
@@ -112,7 +114,7 @@ namespace Game.Tests
 				program.WaitFor("DlgFighterLevelUp/labDelta5: +1");
 				program.WaitFor("Dlg/Fight/DlgFight_ForgetOrNot/btnForget");
 				program.Run("tap Dlg/Fight/DlgFight_ForgetOrNot/btnForget");
-				program.WaitFor("Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)#4/labSkillName: Splash Jet");
+				program.WaitFor("Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)#4/goContainer/labSkillName: Splash Jet");
 				program.Run("tap Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)#0");
 				program.WaitFor("Dlg/DlgConfirmForgetSkill/labName: Bump");
 				program.Run("tap Dlg/DlgConfirmForgetSkill/btnLeft");
@@ -199,7 +201,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("DlgFight_SelItemTargetSk", Host.Commands.Show());
 				program.Run("tap " + card + "/btnPet");
 				string skill = "Dlg/PanelFight/Dlg/Fight/DlgFight_SelItemTargetSk/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)#1";
-				program.WaitFor(skill + "/labSkillName: Spark Spit");
+				program.WaitFor(skill + "/goContainer/labSkillName: Spark Spit");
 				int count = program.Server.Received.Count;
 				program.Run("tap " + skill, "tap " + skill);
 				Assert.Contains("\"a\":2,\"p\":\"\",\"t\":0,\"j\":{\"item\":140001,\"pet\":\"pet-2\",\"sk\":4}", program.WaitForPacket("FightAction", count));

@@ -12,7 +12,7 @@ namespace Game.Tests
 			{
 				program.EnterMap("petowner1");
 				program.MenuButton(0);
-				program.WaitFor("goPetsParent/p#2/labName: Drizzlefin");
+				Assert.Contains("goPetsParent/p#1/labHpCur: 18/", program.WaitFor("goPetsParent/p#2/labName: Drizzlefin"));
 				program.Run("tap Dlg/DlgPetsInBag/goPetsParent/p#0");
 				string screen = program.WaitFor("PetDetailInfo(Clone)/labPetName: Leafkit");
 				Assert.Contains("PetDetailInfo(Clone)/labHp: 19/19", screen);

@@ -67,11 +67,14 @@ namespace Game.Tests
 				count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgPvp/pages2/btnVideo");
 				Assert.Contains("\"arena\":1", program.WaitForPacket("PvpLoadRecord", count));
-				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Rook");
+				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Rookie Arena\n");
 				count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgPvp_TV/btnRight");
 				Assert.Contains("\"arena\":2", program.WaitForPacket("PvpLoadRecord", count));
-				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Bron");
+				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Bronze Arena\n");
+				// Left of arena 1 is arena 5.
+				program.Run("tap Dlg/DlgPvp_TV/btnLeft", "tap Dlg/DlgPvp_TV/btnLeft");
+				program.WaitFor("Dlg/DlgPvp_TV/labTitle: Diamond Arena\n");
 				program.Run("tap Dlg/DlgPvp_TV/btnClose", "tap Dlg/DlgPvp/pages2/btnRule");
 				program.WaitFor("dlg/dlgintro/labIntro: Win arena fights to earn cups.");
 				program.Run("tap dlg/dlgintro/btnClose");

@@ -54,14 +54,14 @@ namespace Game.Tests
 		}
 
 		// The server moves the role to map m: the map's data; once it is loaded, the server stand-in
-		// enters the role on that map at its center x,y.
-		static void MoveToMap(TestProgram program, int m, string name, int x, int y)
+		// enters the role on that map at its center x,y. The map's NPCs are a JSON list.
+		static string MoveToMap(TestProgram program, int m, string name, int x, int y, string npc = "")
 		{
 			int count = program.Server.Received.Count;
-			program.Server.Send("{\"proto\":\"MapSaveData\",\"map\":{\"mid\":" + m + ",\"iid\":1,\"nos\":1,\"prop\":{},\"npc\":[],\"area\":[],\"obj\":[]},"
+			program.Server.Send("{\"proto\":\"MapSaveData\",\"map\":{\"mid\":" + m + ",\"iid\":1,\"nos\":1,\"prop\":{},\"npc\":[" + npc + "],\"area\":[],\"obj\":[]},"
 				+ "\"center\":{\"x\":" + x + ",\"y\":" + y + "}}");
 			program.WaitForPacket("MapLoaded", count);
-			program.WaitFor("map " + name + ": role " + x + "," + y + "\n");
+			return program.WaitFor("map " + name + ": role " + x + "," + y + "\n");
 		}
 
 		[Fact]
@@ -86,7 +86,9 @@ namespace Game.Tests
 				program.Run("tap Dlg/DlgTeleport/btnSet");
 				program.WaitFor("修改为当前位置【Stonebrook】");
 				program.Run("tap Dlg/DlgConfirm/btnCancel", "tap Dlg/DlgTeleport/btnClose");
-				MoveToMap(program, 1, "Green Town", 5, 5);
+				string guide = "{\"id\":{\"s\":1,\"t\":1,\"n\":\"Guide Mira\"},\"pos\":{\"m\":1,\"i\":1,\"x\":8,\"y\":5,\"h\":3},"
+					+ "\"move\":{\"x\":8,\"y\":5,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":2},\"prop\":{\"npc\":\"1001\",\"opt\":\"1\"}}";
+				Assert.Contains("npc Guide Mira at 8,5", MoveToMap(program, 1, "Green Town", 5, 5, guide));
 			}
 		}
 
