@@ -29,7 +29,7 @@ namespace Game.Tests
 					+ "\\\"isk0\\\":0,\\\"sk1\\\":0,\\\"pp1\\\":0,\\\"pm1\\\":0,\\\"isk1\\\":0,\\\"sk2\\\":0,\\\"pp2\\\":0,\\\"pm2\\\":0,\\\"isk2\\\":0,\\\"sk3\\\":0,\\\"pp3\\\":0,"
 					+ "\\\"pm3\\\":0,\\\"isk3\\\":0}";
 				program.Server.Send("{\"proto\":\"AucPetMgr\",\"data\":[{\"guid\":\"auc-2\",\"uid\":20002,\"uname\":\"Ash\",\"pt\":990002,\"price0\":800,\"price\":800,"
-					+ "\"dt\":1800000000,\"step\":100,\"t\":0,\"data\":\"" + pet + "\",\"buyer\":0,\"bname\":\"\",\"tax\":20,\"sts\":0,\"bts\":0}]}");
+					+ "\"dt\":1897000000,\"step\":100,\"t\":0,\"data\":\"" + pet + "\",\"buyer\":0,\"bname\":\"\",\"tax\":20,\"sts\":0,\"bts\":0}]}");
 				program.WaitFor("goBuy/listItem/auc-2/labCnt: Lv.10 个体值60");
 
 				program.Run("tap Dlg/DlgMarket/goBuy/btnSearch");
