@@ -25,7 +25,8 @@ public class AliPayComponent : MonoBehaviour
 		// back on this object.
 		aliSDKCallObjName = this.gameObject.name;
 		
-		javaActivity = new AndroidJavaObject(javaClassStr);
+		javaClass = new AndroidJavaClass(javaClassStr);
+		javaActivity = javaClass.GetStatic<AndroidJavaObject>(javaActiveStr);
 	}
 	public void AliPay(string OrderInfo, AliPayResultCallback callback = null)
 	{

@@ -223,7 +223,11 @@ namespace UnityEngine
             if (m_ClassName == AliSDKActivity.ClassName) AliSDKActivity.Call(methodName, args);
         }
         public void CallStatic(string methodName, params object[] args) { }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        // A static field holding an object, such as the class's current activity, gives an object of that class.
+        public T GetStatic<T>(string fieldName)
+        {
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_ClassName) : default(T);
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
