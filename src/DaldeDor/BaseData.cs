@@ -77,11 +77,13 @@ namespace DaldeDor
         }
 
         /// <summary>
-        /// Reads both operands' fields directly, so comparing against null with == throws rather
-        /// than returning false.
+        /// Two nulls compare equal and a null never equals an instance; otherwise type and serial
+        /// are compared.
         /// </summary>
         public static bool operator ==(EntityIdData left, EntityIdData right)
         {
+            if (ReferenceEquals(left, right)) return true;
+            if (ReferenceEquals(left, null) || ReferenceEquals(right, null)) return false;
             return left.eType == right.eType && left.serial == right.serial;
         }
 
