@@ -184,7 +184,7 @@ namespace DaldeDor
                 mac_addr = mac_addr * (ulong)chars.Length + (ulong)digits[i];
             }
             Console.WriteLine("value = {0}", mac_addr);
-            string mac_str = Convert.ToString((Int64)mac_addr, 16);
+            string mac_str = Convert.ToString((Int64)mac_addr, 16).PadLeft(12, '0');
             Console.WriteLine("res = {0}", mac_str);
             return mac_str;
         }
