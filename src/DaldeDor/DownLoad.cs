@@ -21,10 +21,19 @@ namespace DaldeDor
 
         public void ProcessTasks()
         {
-            while(doneTasks.Count > 0)
+            while(true)
             {
-                doneTasks[0].callback(doneTasks[0]);
-                doneTasks.RemoveAt(0);
+                DownloadInfo task;
+                lock (doneTasks)
+                {
+                    if (doneTasks.Count == 0)
+                    {
+                        break;
+                    }
+                    task = doneTasks[0];
+                    doneTasks.RemoveAt(0);
+                }
+                task.callback(task);
             }            
         }
 
@@ -66,7 +75,10 @@ namespace DaldeDor
                     Console.WriteLine("Are you behind a firewall?  If so, go through the proxy server.");
                 }
                 info.result = DownErrCode.BeginAsyncFail;
-                doneTasks.Add(info);
+                lock (doneTasks)
+                {
+                    doneTasks.Add(info);
+                }
             }
             catch (Exception e)
             {
@@ -98,6 +110,7 @@ namespace DaldeDor
                     catch (Exception ex)
                     {
                         Console.WriteLine("Unzip fail.");
+                        info.result = DownErrCode.CancelOrError;
                         Console.WriteLine(ex.Message);
                     }
                 }
@@ -111,7 +124,10 @@ namespace DaldeDor
             //< 将事件回调交给主线程处理
             try
             {
-                doneTasks.Add(info);                
+                lock (doneTasks)
+                {
+                    doneTasks.Add(info);
+                }
             }
             catch (Exception ex)
             {
@@ -264,6 +280,10 @@ namespace DaldeDor
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(name));
                 }
+                if (theEntry.IsDirectory)
+                {
+                    continue;
+                }
                 FileStream streamWriter = File.Create(name);
            
                 int size = 2048*2;
@@ -340,6 +360,7 @@ namespace DaldeDor
             totalBytes = 0;
             downBytes = 0;
             curFile = remoteFileList;
+            bDownloading = true;
             loader.Download(remoteFileList, OnFileListDown, null, bFileListInZip);
         }
 
@@ -408,6 +429,11 @@ namespace DaldeDor
             catch (Exception ex)
             {
                 Console.WriteLine("{0}\n{1}", ex.Message, ex.StackTrace);
+                if (callback != null)
+                {
+                    callback(remoteFileList);
+                }
+                return;
             }
 
             //< 检查待下载列表
