@@ -264,6 +264,7 @@ namespace DaldeDor
 			pos.grid.Copy(move.gridNext);
 			gridTarget.Copy(move.gridNext);
 			move.moveAct = 0;
+			move.moving = false;
 			if (notifyClient)
 			{
 				OnMoveStateChanged();
