@@ -193,10 +193,10 @@ namespace DaldeDor
 				{
 					if (loopMode == 1)
 					{
-						// In ping-pong mode the index is moved back onto the last point, and the
-						// next arrival heads back along the path.
+						// In ping-pong mode the index is moved back to the point before the last,
+						// so the walk heads back along the path.
 						forward = !forward;
-						curIdx--;
+						curIdx = Math.Max(0, gridList.Count - 2);
 					}
 					else if (loopMode == 0)
 					{
