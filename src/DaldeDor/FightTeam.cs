@@ -334,7 +334,7 @@ namespace DaldeDor
                     {
                         return pets[i];
                     }
-                    first = pets[i];
+                    if (first == null) first = pets[i];
                 }
             }
             if (forceNoYc) return null;
