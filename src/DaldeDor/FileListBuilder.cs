@@ -41,7 +41,7 @@ namespace DaldeDor
             {
                 foreach (string ignore in ignoreList)
                 {
-                    if (fileName.Contains(ignore))
+                    if (!string.IsNullOrEmpty(ignore) && fileName.Contains(ignore))
                     {
                         return true;
                     }
