@@ -76,8 +76,8 @@ namespace DaldeDor
         public override string GetSqlInsert()
         {
             string safeGuid = guid == null ? null : guid.Replace("\\", "\\\\").Replace("'", "''");
-            return string.Format("insert into {0} set guid='{1}',uid={2},id={3},cnt={4},price={5},dt={6},ct={4}",
-                GetTableName(), safeGuid, uid, id, cnt, price, dt);
+            return string.Format("insert into {0} set guid='{1}',uid={2},id={3},cnt={4},price={5},dt={6},ct={7},pt={8}",
+                GetTableName(), safeGuid, uid, id, cnt, price, dt, ct, pt);
         }
 
         public override string GetSqlUpdate()
