@@ -56,7 +56,7 @@ namespace DaldeDor
         {
             if (dict == null)
             {
-                dict = new Dictionary<string, JsonFileInList>();
+                Find(jfil.name);
             }
             if (dict.ContainsKey(jfil.name))
             {
