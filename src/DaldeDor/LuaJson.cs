@@ -49,7 +49,7 @@ namespace DaldeDor{
 	    /// </summary>
 	    public static int GetInt( JsonData json, string key )
 	    {
-		    if( json.Keys.Contains(key) && json[key].IsInt )
+		    if( json.Keys.Contains(key) && json[key] != null && json[key].IsInt )
 			    return (int)json[key];
 		    return 0;
 	    }
