@@ -393,6 +393,8 @@ namespace DaldeDor
                 int newBox = newPos / 100;
 				if (oldBox == 0 && newBox != 0 && bag.Count == 1)   // 最后一只主精灵，不让移到仓库
 					return;
+				if (newPos != d.pos && boxs[newBox].ContainsKey(newPos))
+					return;
 				boxs[oldBox].Remove(d.pos);
                 d.pos = newPos;
                 boxs[newBox].Add(d.pos, d);
@@ -469,7 +471,8 @@ namespace DaldeDor
 				if (pd.pos > 0)
 				{
 					boxs[pd.box].Add(pd.pos, pd);
-					owner.OnDataUpdate(pd);
+					if (owner != null)
+						owner.OnDataUpdate(pd);
 				}
             }
 		}
