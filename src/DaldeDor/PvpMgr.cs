@@ -408,7 +408,7 @@ namespace DaldeDor
         /// <summary>
         /// Every column builds its own MyRandom from the same seed, so a given level and seed
         /// always give the same shop. If the picked item repeats the previous shop's item for that
-        /// column, the loop draws again, provided the column has more than one item. A column with
+        /// column, the loop draws again, provided the column has another item at or below lv. A column with
         /// no item at or below lv never leaves the loop. Columns are expected to run from 1 to
         /// col_max with no gaps.
         /// </summary>
@@ -432,7 +432,7 @@ namespace DaldeDor
                         {
                             if (shopLast != null 
                                 && shopLast.items[c - 1].item_id == it.item 
-                                && col2items[c].Count>1)
+                                && col2items[c].Any(x => x.lv <= lv && x.rate > 0 && x.item != it.item))
                             {
                             // try-again
                             }
