@@ -203,7 +203,9 @@ namespace DaldeDor {
 				if (quest.info.IsMainStory ()) {
 					quest.propMgr.SetProp ("Monitor", 1);
 				}
-				curQuests.Add (quest.id, quest);
+				if (quest.dt < 1000000000) {
+					curQuests.Add (quest.id, quest);
+				}
 				AddData (quest);
 			} else {
 				// State only moves forward; a reset to 0 is allowed only for repeatable quests, by
@@ -211,6 +213,7 @@ namespace DaldeDor {
 				if (quest.dt >= newState) {
 					if (newState == 0 && quest.info.recycle > 0) {
 						RemoveData (quest);
+						curQuests.Remove (questId);
 						return SetQuestState (questId, newState, questNpc);
 					}
 					return false;
