@@ -292,6 +292,7 @@ namespace DaldeDor
 			try
 			{
 				skill_id = Convert.ToInt32(T2.Substring(1));
+				levels = new List<int>();
 				PetInfo petInfo = PetInfo.GetInfo(id, idex);
 				if (null != petInfo)
 				{
@@ -301,6 +302,7 @@ namespace DaldeDor
 					foreach (string levelStr in levelStrs)
 					{
 						int level = Convert.ToInt32(levelStr);
+						levels.Add(level);
 						if (!petInfo.levelUpSkill.ContainsKey(level))
 							petInfo.levelUpSkill.Add(level, new List<int>());
 						petInfo.levelUpSkill[level].Add(skill_id);
