@@ -77,12 +77,12 @@ namespace DaldeDor
 
 		/// <summary>
 		/// Converts "hour o'clock today in UTC+8" to a timestamp. ToTimestamp treats the Utc kind
-		/// as already UTC, so the +8 hours stays in the result.
+		/// as already UTC, so the +8 hours is taken off before converting.
 		/// </summary>
 		public static int TodayHourTimestamp(int hour)
 		{
 			DateTime dtTodayHour = DateTime.UtcNow.AddHours(8).Date.AddHours(hour);
-			return ToTimestamp(dtTodayHour);
+			return ToTimestamp(dtTodayHour.AddHours(-8));
 		}
 
 		public static string AuctionTimeRemain(int dt)
@@ -212,12 +212,12 @@ namespace DaldeDor
 
 		public static int GameYesterday()
 		{
-			return GetDay(DateTime.Now.AddDays(-1));
+			return GetDay(GameNow().AddDays(-1));
 		}
 
 		public static int Timestamp2GameDay( int timestamp )
 		{
-			DateTime gameDt = ToGameDateTime(timestamp);
+			DateTime gameDt = ToGameDateTime( new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp).AddHours(8) );
 			return GetDay( gameDt );
 		}
 
