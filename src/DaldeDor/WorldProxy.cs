@@ -727,12 +727,13 @@ namespace DaldeDor
         }
 
         /// <summary>
-        /// The item manager is always replaced, while the pet manager below is reused and
-        /// refreshed. That means references to the old item manager go stale.
+        /// The item manager is reused and refreshed, like the pet manager below, so references
+        /// held by the sell list keep receiving updates.
         /// </summary>
         private void OnAucItemMgr(JsonData prot)
         {
-            aucItemMgr = new AuctionMgr();
+            if (aucItemMgr == null)
+                aucItemMgr = new AuctionMgr();
             aucItemMgr.Refresh((JsonData)prot["data"]);
         }
 
