@@ -528,6 +528,10 @@ public class DlgChat : MonitorBase
         else if (curTab == 2)
         {
             pc.channel = EChannel.Whisper;
+            if (wdCur == null)
+            {
+                return;
+            }
             // A positive id is a player. When their card is cached, the full id is sent; otherwise
             // only the serial is sent. Zero or negative ids are group/system threads.
             if (wdCur.id > 0)
@@ -558,6 +562,12 @@ public class DlgChat : MonitorBase
         while (url >= 0)
         {
             int rNext = content.IndexOf("]", url);
+            if (rNext < 0)
+            {
+                DlgMsg.Show("超链接错误,不能发送", 3);
+                chatInput.value = string.Empty;
+                break;
+            }
             string serial = content.Substring(url + 5, rNext - url - 5);
             int urlend = content.IndexOf("[/url]", rNext);
             if (urlend < 0)
