@@ -208,9 +208,9 @@ public class DlgGuild : MonitorBase {
 			while (nCol >= 0) {
 				string s = strCon.Length - nCol >= 5 ? strCon.Substring(nCol, 5) : string.Empty;
 				if (s == "[url=") {
-					// Jumps past the closing [/url]. If none is found, IndexOf returns -1, so nPos
-					// becomes 5.
-					nPos = strCon.IndexOf("[/url]", nPos) + 6;
+					// Jumps past the closing [/url], or past "[url=" when none follows.
+					int nUrlClose = strCon.IndexOf("[/url]", nCol);
+					nPos = nUrlClose < 0 ? nCol + 5 : nUrlClose + 6;
 					nCol = strCon.IndexOf('[', nPos);
 				} else {
 					int nCol2 = strCon.IndexOf(']', nCol);
@@ -240,8 +240,14 @@ public class DlgGuild : MonitorBase {
 		// attaches that pet's data when the role owns it.
 		while (nUrl >=0) {
 			int nUrlEnd = strCon.IndexOf("]", nUrl);
+			if (nUrlEnd < 0) {
+				break;
+			}
 			string url = strCon.Substring(nUrl + 5, nUrlEnd - nUrl - 5);
 			int nUrlCon = strCon.IndexOf("[/url]", nUrlEnd);
+			if (nUrlCon < 0) {
+				break;
+			}
 			string con = strCon.Substring(nUrlEnd+1, nUrlCon - nUrlEnd -1);
 			if (string.IsNullOrEmpty(con)) {
 				// [url=xxxxxxx][/url]
