@@ -464,7 +464,7 @@ public class DlgHandbookSearch : MonoBehaviour
             {
                 return "W";
             }
-            else if ((iCnChar >= 52980) && (iCnChar <= 53640))
+            else if ((iCnChar >= 52980) && (iCnChar <= 53688))
             {
                 return "X";
             }
