@@ -148,6 +148,7 @@ public class DlgHatch : MonitorBase
 		labWaiting.gameObject.SetActive (false);
 		labNoMatch.SetActive(false);
 		goEgg.SetActive (false);
+		egg = null;
 
 		if (petFather != null && petMother != null) {
 			labWaiting.gameObject.SetActive (true);
