@@ -106,10 +106,10 @@ public class DlgHowManyToDo : MonoBehaviour
 			// Stack limit: curCnt plus the amount held must stay under stack. A stack of 0 means
 			// unlimited.
 			if (curCnt + have < itemInfo.stack || itemInfo.stack == 0) {
-				// Funds check on the current count: with price 10 and 25 held, counts 1 and 2 may
-				// step up to 3, but 3×10=30 blocks a fourth.
-				if (curCnt * itemToBuy.price_cnt
-					< WorldProxy.instance.mainRole.itemMgr.GetItemCount(itemToBuy.price_id)) {
+				// Funds check on the next count: with price 10 and 25 held, count 1 may step up to 2,
+				// but 3×10=30 blocks a third.
+				if ((curCnt + 1) * itemToBuy.price_cnt
+					<= WorldProxy.instance.mainRole.itemMgr.GetItemCount(itemToBuy.price_id)) {
 					++curCnt;
 					Refresh();
 				} else {
