@@ -34,6 +34,7 @@ public class DlgLihuiShop : MonitorBase
     int curItemPrice = 0;
     DlgLihuiShopItem curItem;
     float curItemTipsLife = 0;
+    Coroutine rebuildCoroutine;
 
     /// <summary>
     /// Working copy used for preview. The role's real lihui changes only in OnBtnChange.
@@ -109,14 +110,14 @@ public class DlgLihuiShop : MonitorBase
             // Parts 1, 2, 3 and 6 can't be emptied, so Take Off is hidden for them.
             btnTakeOff.gameObject.SetActive(!(curTab == 1 || curTab == 2 || curTab == 3 || curTab == 6));
 
-            // The first call skips StopAllCoroutines so the RefreshPreview started in Start isn't
-            // killed. Later tab changes stop any list still being built.
+            // The first call has no list build to stop. Later tab changes stop any list still
+            // being built, leaving preview loads running.
             if (bFirst)
                 bFirst = !bFirst;
-            else
-                StopAllCoroutines();
+            else if (rebuildCoroutine != null)
+                StopCoroutine(rebuildCoroutine);
 
-            StartCoroutine(RebuildShopItems(tab));
+            rebuildCoroutine = StartCoroutine(RebuildShopItems(tab));
         }
     }
 
