@@ -18,7 +18,6 @@ public class DlgLoadingMap : MonoBehaviour
     void Start()
     {
         cs = this;
-        bar.value = 0;
         btnException.onClick.Add(new EventDelegate(OnBtnException));
         btnException.gameObject.SetActive(false);
 
@@ -93,6 +92,8 @@ public class DlgLoadingMap : MonoBehaviour
         Hide();
         GameObject goDlg = DlgUtil.ShowDlg("Dlg/DlgLoadingMap", true);
         DlgLoadingMap cs = goDlg.GetComponent<DlgLoadingMap>();
+        DlgLoadingMap.cs = cs;
+        cs.bar.value = 0;
         cs.labTips.text = tips;
         return cs;
     }
