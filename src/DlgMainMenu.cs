@@ -56,13 +56,17 @@ public class DlgMainMenu : MonoBehaviour
         {
             // The value is divided by scrollWheelFactor because UIScrollView.Scroll multiplies its
             // argument by that factor.
-            scroll.Scroll((720 + scroll.transform.localPosition.x) / 720 / scroll.scrollWheelFactor);
-            tabs[1].value = true;
+            if (tabs[1].value)
+                scroll.Scroll((720 + scroll.transform.localPosition.x) / 720 / scroll.scrollWheelFactor);
+            else
+                tabs[1].value = true;
         }
         else
         {
-            scroll.Scroll(scroll.transform.localPosition.x / 720 / scroll.scrollWheelFactor);
-            tabs[0].value = true;
+            if (tabs[0].value)
+                scroll.Scroll(scroll.transform.localPosition.x / 720 / scroll.scrollWheelFactor);
+            else
+                tabs[0].value = true;
         }
     }
 
