@@ -126,7 +126,7 @@ public class PetSearchOpt
             }
         }
         if (pet.GetFullPvCount() < vMin) return false;
-        if (pet.GetFullPvCount() > vMax) return false;
+        if (vMax > 0 && pet.GetFullPvCount() > vMax) return false;
         return true;
     }
 }
@@ -392,7 +392,7 @@ public class DlgMarketSearchOpt : MonoBehaviour
             int.TryParse(inputUpMax[i].value, out opts.upMax[i]);
         }
         // Unlike the other fields these are not reset first, but TryParse still writes 0 when the
-        // text does not parse, so an empty vMax box rejects every pet that has any full stat.
+        // text does not parse, and Match treats a vMax of 0 as no upper bound.
         int.TryParse(inputVMin.value, out opts.vMin);
         int.TryParse(inputVMax.value, out opts.vMax);
         callback();
