@@ -57,6 +57,10 @@ public class DlgMarket_Buy : MonitorBase
         // otherwise the cached table is redrawn at once.
         if (mgr==null||Timer.TimestampNow()-lastLoadTs>=30)//如果时间比较久或者用到什么数据,就刷新
         {
+            if (mgr == null)
+            {
+                lastLoadTs = 0;
+            }
             OnBtnReload();
         }
         else
