@@ -50,9 +50,14 @@ public class DlgMarket_Sell : MonitorBase
         btnNewSell.gameObject.SetActive(true);
         RefreshList();
     }
+    private Coroutine refreshCo;
     void RefreshList()
     {
-        StartCoroutine(DoRefreshList());
+        if (refreshCo != null)
+        {
+            StopCoroutine(refreshCo);
+        }
+        refreshCo = StartCoroutine(DoRefreshList());
     }
     //自己上架的表格
     IEnumerator DoRefreshList()
