@@ -49,6 +49,7 @@ public class DlgMedal : MonoBehaviour
         if (UIToggle.current.value)
         {
             int tIdx = Convert.ToInt32(UIToggle.current.name);
+            StopAllCoroutines();
             NGUITools.DestroyChildren(list.transform);
             StartCoroutine(CreateMedals(MedalInfo.types[tIdx]));
         }
