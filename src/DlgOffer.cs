@@ -255,9 +255,9 @@ public class DlgOffer : MonitorBase {
 
         if (json.Keys.Contains("res")) {
             for (int p = 0; p < json["res"].Count; p++) {
-                // Dictionary.Add throws if a guid is already there; tabRes is never cleared
+                // A guid that is already there gets the new record; tabRes is never cleared
                 // between calls.
-                tabRes.Add((string)json["res"][p]["guid"], json["res"][p]);
+                tabRes[(string)json["res"][p]["guid"]] = json["res"][p];
             }
         }
         for (int q = 0; q < json["offers"].Count; q++) {
@@ -278,9 +278,8 @@ public class DlgOffer : MonitorBase {
         // Only the rows of the current page are built; all old rows are destroyed first.
         for (int j = curPage * cntPerPage; j < listItems.Count && j < curPage * cntPerPage + cntPerPage; j++) {
             GameObject go = Instantiate(itemPrefab, list.transform) as GameObject; 
-            // The y position grows with the overall index j, so rows on later pages start further
-            // up.
-            go.transform.localPosition = new Vector3(0, j * 120);
+            // The y position uses the index within the page, as in DlgOfferSearch.
+            go.transform.localPosition = new Vector3(0, (j - curPage * cntPerPage) * 120);
             go.GetComponent<OfferItem>().SetData(listItems[j]);
             if (tabRes.ContainsKey((string)listItems[j]["guid"])) {
                 go.GetComponent<OfferItem>().SetResData(tabRes[(string)listItems[j]["guid"]]);
