@@ -153,8 +153,8 @@ public class DlgOfferSearch:MonitorBase
 		for (int i = curPage * cntPerPage; i < listItems.Count && i < curPage * cntPerPage + cntPerPage; ++i) 
 		{
 			GameObject oneItem = Instantiate (goTemplate, list.transform) as GameObject;
-			// The y position uses the absolute index, not the index within the page.
-			oneItem.transform.localPosition = new Vector3 (0, i * 120);
+			// The y position uses the index within the page, not the absolute index.
+			oneItem.transform.localPosition = new Vector3 (0, (i - curPage * cntPerPage) * 120);
 			oneItem.GetComponent<OfferItem> ().SetData (listItems [i]);
 			if (dlgOffer.tabRes.ContainsKey ((string)listItems [i] ["guid"])) {
 				oneItem.GetComponent<OfferItem> ().SetResData (dlgOffer.tabRes [(string)listItems [i] ["guid"]]);
