@@ -27,7 +27,7 @@ public class DlgPetDetail : MonitorBase
 
   private int showForWhat;
 
-  private int petIdx;
+  private int petIdx = -1;
 
   private DelegateOnChoosePet callback;
   private object callbackParam;
@@ -64,6 +64,7 @@ public class DlgPetDetail : MonitorBase
         if (p == this.curPet)
         {
           one.value = true;
+          this.petIdx = idx;
         }
         one.onChange.Add(new EventDelegate(this.OnPetChanged));
         one.gameObject.SetActive(p != null);
@@ -158,7 +159,10 @@ public class DlgPetDetail : MonitorBase
   private void OnPetData(WorldEvent oneEvent)
   {
     // Refreshes from the bag slot, so an updated pet object replaces the shown one.
-    this.SetPet(WorldProxy.instance.mainRole.petMgr.bag[this.petIdx]);
+    if (WorldProxy.instance.mainRole.petMgr.bag.ContainsKey(this.petIdx))
+    {
+      this.SetPet(WorldProxy.instance.mainRole.petMgr.bag[this.petIdx]);
+    }
   }
 
   public static PetDetail CreatePetDetail(Transform t)
@@ -279,9 +283,9 @@ public class DlgPetDetail : MonitorBase
       if (this.showForWhat == 1)
       {
         this.btnChangePet.GetComponentInChildren<UILabel>().text = StrInfo.GetVal("调换");
-        // In mode 1 the param must be a PetData; swap is offered only for a living pet that
+        // In mode 1 the param may be a PetData; swap is offered only for a living pet that
         // differs from that one.
-        this.btnChangePet.gameObject.SetActive(curPet.Alive() && (cbParam as PetData).guid != curPet.guid);
+        this.btnChangePet.gameObject.SetActive(curPet.Alive() && (cbParam == null || (cbParam as PetData).guid != curPet.guid));
         this.btnMedal.gameObject.SetActive(false);
       }
       else if (this.showForWhat == 2 || this.showForWhat == 11)
