@@ -275,7 +275,7 @@ public class DlgPetMgr : MonitorBase {
             return;
         }
         // This mirrors the rule that the last travelling creature cannot be given up.
-        if ((curPet.box == 0 || curPet.box == 100) && WorldProxy.instance.mainRole.petMgr.PetCountInBox(curPet.box) == 1) {
+        if ((curPet.box == 0 || (curPet.box >= 100 && curPet.box < 110)) && WorldProxy.instance.mainRole.petMgr.PetCountInBox(curPet.box) == 1) {
             DlgMsg.Show(StrInfo.GetFormatVal("不能放生仅剩的一只随行精灵。"), 5f, null);
             return;
         }
