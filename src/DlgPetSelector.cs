@@ -80,7 +80,7 @@ public class DlgPetSelector : MonoBehaviour {
             if (boxName == inputVal)
             {
                 boxIdx = i;
-                SetBox(boxPool[i]);
+                RefreshBox();
                 return;
             }
         }
