@@ -134,7 +134,7 @@ public class DlgPvp_ActivityInfo : MonoBehaviour
 				PvpBoxInfo boxInfo = PvpBoxInfo.GetInfo (WorldProxy.instance.mainRole.pvpData.GetCurArenaBox (awardId));
 				sprCurrency.spriteName = "chest" + awardId.ToString ();
 				if (sprFrame != null)
-					sprFrame.spriteName = colors [awardId - 2] + "frame";
+					sprFrame.spriteName = colors [Mathf.Max (awardId - 2, 0)] + "frame";
 			} else if (awardId > 100 && awardId < 99999) {
 				int color = 0;
 				CookieInfo cookieInfo = CookieInfo.GetInfoByKey (awardId);
