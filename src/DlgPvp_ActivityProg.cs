@@ -113,8 +113,8 @@ public class DlgPvp_ActivityProg : MonitorBase
 			labCurAwardP.text = "+" + boxInfo.bp.ToString ();
 			labCurAwardCard.text = "x" + boxInfo.tz_total.ToString ();
 		}
-		// The next box is clamped by max_win, not max_award, so boxs must cover that index.
-		PvpBoxInfo boxInfo1 = PvpBoxInfo.GetInfo (myInfo.boxs [Mathf.Min (myData.win / (myInfo.max_win / myInfo.max_award) + 1, myInfo.max_win)]);
+		// The next box is clamped by max_award, the last box step.
+		PvpBoxInfo boxInfo1 = PvpBoxInfo.GetInfo (myInfo.boxs [Mathf.Min (myData.win / (myInfo.max_win / myInfo.max_award) + 1, myInfo.max_award)]);
 		if (boxInfo1 != null) {
 			labNextAwardP.text = "+" + boxInfo1.bp.ToString ();
 			labNextAwardCard.text = "x" + boxInfo1.tz_total.ToString ();
