@@ -28,6 +28,9 @@ public class DlgPvp_Record : MonitorBase {
 
 	void OnMyRecordList(WorldEvent oneEvent) {
 		if(WorldProxy.instance.myRecordList != null) {
+			foreach(Transform child in listRecord.transform) {
+				Destroy(child.gameObject);
+			}
 			int itemCnt = 0;
 			foreach(FightRecord r in WorldProxy.instance.myRecordList) {
 				if(r.mode == DlgPvp_PageFight.curMode) {

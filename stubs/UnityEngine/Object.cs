@@ -192,7 +192,7 @@ namespace UnityEngine
 
     // Positions are plain state: position adds the local positions up through the parents (scaled by
     // the parents' scale, no rotation); re-parenting keeps the local values.
-    public class Transform : Component
+    public class Transform : Component, System.Collections.IEnumerable
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -203,6 +203,8 @@ namespace UnityEngine
         public int childCount { get { return m_Children.Count; } }
         public Transform parent { get { return m_Parent; } set { StandIn.SetParent(this, value); } }
         public Transform GetChild(int index) { return m_Children[index]; }
+        // The children at the time of the call, so a loop may destroy them.
+        public System.Collections.IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
         // '/'-separated names of children, inactive ones included.
         public Transform Find(string n)
