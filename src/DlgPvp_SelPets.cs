@@ -32,6 +32,7 @@ public class DlgPvp_SelPets : MonoBehaviour
     int selMax = 6;
     int totalMax = 6;
     List<int> mySelList = new List<int>();
+    bool selBusy = false;
 
     void Start()
     {
@@ -194,7 +195,9 @@ public class DlgPvp_SelPets : MonoBehaviour
 
     void OnBtnSel()
     {
+        if (selBusy) return;
         int btnIdx = System.Convert.ToInt32(UIButton.current.name);
+        selBusy = true;
         StartCoroutine(PlaySel(btnIdx));
     }
 
@@ -206,6 +209,7 @@ public class DlgPvp_SelPets : MonoBehaviour
         // The server receives the button indices (0 or 1) in pick order, not pet ids.
         mySelList.Add(btnIdx);
         yield return new WaitForSeconds(0.5f);
+        selBusy = false;
 
         // The pet not chosen is always given to the enemy's picked list: after removing btnIdx the
         // other pet sits at index 0.
