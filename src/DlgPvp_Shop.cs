@@ -145,6 +145,7 @@ public class DlgPvp_Shop : MonitorBase
         // The honour panel hangs from the bottom edge of the daily panel, so it moves when the
         // daily height changes.
         goSeason.transform.localPosition = new Vector3(0f, -sprBg.height / 2);
+        goAg.transform.localPosition = new Vector3(0f, -sprBg.height / 2 - sprBgSeason.height - 100);
     }
 
 	void OnTapItem(int idx) {
@@ -228,8 +229,8 @@ public class DlgPvp_Shop : MonitorBase
             DlgPvpHonorShop_Item shopItem = go.GetComponent<DlgPvpHonorShop_Item>();
             go.transform.parent = sprBgSeason.transform;
             go.transform.localScale = Vector3.one;
-            // Placed using the daily panel's height, not this panel's own.
-            go.transform.localPosition = new Vector3(-200 + i % 3 * 200, -sprBg.height / 2 + 100 - i / 3 * 320);
+            // Placed using this panel's own height.
+            go.transform.localPosition = new Vector3(-200 + i % 3 * 200, -sprBgSeason.height / 2 + 100 - i / 3 * 320);
 
             // The original index is passed so a tap resolves to the right JSON entry after
             // shuffling.
@@ -274,7 +275,7 @@ public class DlgPvp_Shop : MonitorBase
             DlgPvpHonorShop_Item shopItem = go.GetComponent<DlgPvpHonorShop_Item>();
             go.transform.parent = sprBgAg.transform;
             go.transform.localScale = Vector3.one;
-            go.transform.localPosition = new Vector3(-200 + i % 3 * 200, -sprBg.height / 2 + 100 - i / 3 * 320);
+            go.transform.localPosition = new Vector3(-200 + i % 3 * 200, -sprBgAg.height / 2 + 100 - i / 3 * 320);
 
             shopItem.SetShopItem(rndIdxListAg[i], myJson["itemsAg"][rndIdxListAg[i]], OnTapItemAg, 990023);
         }
