@@ -32,6 +32,7 @@ public class DlgPvp_TV : MonitorBase
     public int curArena = 1;
 
     List<FightRecord> recordList;
+    Coroutine buildRoutine;
     /// <summary>
     /// Static so the 30-second throttle holds across reopening the dialog, and is shared by arena
     /// and activity lists.
@@ -122,7 +123,9 @@ public class DlgPvp_TV : MonitorBase
     }
     void OnRecordList(WorldEvent oneEvent)
     {
-        StartCoroutine(BuildRecordList());
+        if (buildRoutine != null)
+            StopCoroutine(buildRoutine);
+        buildRoutine = StartCoroutine(BuildRecordList());
     }
     /// <summary>
     /// Spawns one item per frame to spread instantiation cost. Items sit 328 units apart starting
