@@ -133,6 +133,8 @@ public class DlgShop : MonitorBase {
 	public void OnTapItem(ShopItemData item) {
 		if (curItem != item) {
 			curItem = item;
+			currencyType = item.price_id;
+			if (currencyType == 0) currencyType = 990001;
 			RefreshCurInfo ();
 		} else {
 			DlgHowManyToDo.ShowBuy (curItem, OnConfirmBuy);
