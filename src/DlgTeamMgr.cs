@@ -270,7 +270,7 @@ public class DlgTeamMgr : MonoBehaviour {
         if (team == null) {
             team = tMgr.InitTeam(curTeam);
         }
-        if (team.pets.Contains(curPet.guid)) {
+        if (curPet != null && team.pets.Contains(curPet.guid)) {
             labBtnAdd.text = StrInfo.GetVal("移出队伍");
         }
         else if (curTeam < 10) {
