@@ -80,6 +80,8 @@ public class DlgWorld : MonoBehaviour {
 
     PetInfo myPetInfo;
 
+    RenderTexture rtMap;
+
     /// <summary>
     /// Runs before the map exists; the zoom and my-position buttons stay hidden until ShowWorldMap
     /// finishes, and every handler returns early while goWorldMap is null.
@@ -229,6 +231,7 @@ public class DlgWorld : MonoBehaviour {
 
             // Width and height are rounded down to multiples of 4.
             RenderTexture rt = new RenderTexture(Convert.ToInt32(720f * camRate) / 4 * 4, Convert.ToInt32(1280f * camRate)/ 4 * 4, 32, RenderTextureFormat.Default);
+            rtMap = rt;
             camMap.targetTexture = rt;
 
             texMap.mainTexture = rt;
@@ -402,6 +405,10 @@ public class DlgWorld : MonoBehaviour {
     /// </summary>
     void OnDestroy() {
         MapMonitor.EnableMap(true);
+        if (rtMap != null) {
+            rtMap.Release();
+            Destroy(rtMap);
+        }
     }
 
     void SetLocation(string loc) {
