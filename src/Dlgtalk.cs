@@ -35,9 +35,9 @@ public class DlgTalk : MonoBehaviour {
         // dialogs.
         if(talk.talk_id == 1234567 || talk.talk_id == 1234568) {
             GetComponent<UIPanel>().depth += 400;
-            // listView is only assigned when the first section shown already carries options;
-            // otherwise it is still null here.
-            listView.panel.depth += 400;
+            // listView is only assigned when the first section shown already carries options,
+            // so the panel is taken from listBig, which listView is always set to.
+            listBig.panel.depth += 400;
         }
     }
 
