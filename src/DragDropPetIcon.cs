@@ -115,7 +115,7 @@ public class DragDropPetIcon : UIDragDropItem
         {
             bool releasable = true;
             // The last creature in the bag cannot be moved out, so the bag never becomes empty.
-            if (pet.pos == 0 && WorldProxy.instance.mainRole.petMgr.bag.Count <= 1)
+            if (pet.box == 0 && WorldProxy.instance.mainRole.petMgr.bag.Count <= 1)
             {
                 // cannot drag the last in bag
                 releasable = false;
