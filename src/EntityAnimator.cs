@@ -108,7 +108,7 @@ public class EntityAnimator : MonoBehaviour
 				}
 			}
 			
-			if (_sprites == null || _sprites.Length < 16)
+			if (!Application.isEditor || _sprites == null || _sprites.Length < 16)
 			{
 				StartCoroutine(LoadEntitySprites(res));
 			}
