@@ -159,9 +159,9 @@ public class FighterCtrl : MonoBehaviour
 		
 		if (fighter.mySide == fighter.myFight.monitorFightSide) //flip !!
 		{
-			// This flips the current scale, so each refresh on the monitored side swaps the icon's
-			// facing again.
-			sprPetUnder.transform.localScale = new Vector3(-1 * sprPetUnder.transform.localScale.x, 
+			// This mirrors the icon on the monitored side, keeping the same facing on every
+			// refresh.
+			sprPetUnder.transform.localScale = new Vector3(-1 * Mathf.Abs(sprPetUnder.transform.localScale.x), 
 			                                                    sprPetUnder.transform.localScale.y, 1);
 		}
 
