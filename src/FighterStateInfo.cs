@@ -74,7 +74,7 @@ public class FighterStateInfo : MonoBehaviour
     }
     private void RefreshHp()
     {
-        if (fighter == null)
+        if (fighter == null || fighter.curPet == null)
             return;
         if (deltaHpSpeed > 0f)
         {
@@ -167,7 +167,7 @@ public class FighterStateInfo : MonoBehaviour
     }
     private void RefreshExp()
     {
-        if (fighter == null)
+        if (fighter == null || fighter.curPet == null)
             return;
         if (barExp == null)
             return;
@@ -176,7 +176,7 @@ public class FighterStateInfo : MonoBehaviour
         {
             // Fill speed is half a bar per second, so a full bar takes two seconds.
             barExp.value += Time.deltaTime / 2f;
-            if (barExp.value >= expTarget)
+            if (barExp.value >= expTarget || barExp.value >= 1f)
             {
                 expAudio.Stop();
                 expTarget = 0f;
