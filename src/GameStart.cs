@@ -357,12 +357,26 @@ public class GameStart : MonoBehaviour {
 				StartCoroutine(DoCheckVersion());
 		}
 
+		private static int CompareVersion(string a, string b) {
+				if (a == null || b == null) { return string.Compare (a, b); }
+				string[] pa = a.Split ('.');
+				string[] pb = b.Split ('.');
+				for (int i = 0; i < Math.Max (pa.Length, pb.Length); i++) {
+						string sa = i < pa.Length ? pa[i] : "0";
+						string sb = i < pb.Length ? pb[i] : "0";
+						int na, nb;
+						int c = (int.TryParse (sa, out na) && int.TryParse (sb, out nb)) ? na.CompareTo (nb) : string.Compare (sa, sb);
+						if (c != 0) { return c; }
+				}
+				return 0;
+		}
+
 		IEnumerator DoCheckVersion() {
 				yield return null;
 
 				//比较客户端版本是否符合要求
 
-				int compareGameVer = string.Compare (ServerListMgr.instance.game_ver, ResMgr.ver_game);
+				int compareGameVer = CompareVersion (ServerListMgr.instance.game_ver, ResMgr.ver_game);
 				if (compareGameVer > 0) {
 						DlgBusy.Hide ();
 						
