@@ -225,6 +225,7 @@ public class Connection{
             }catch(Exception e){
                 if(enableNetworkDebug) Console.WriteLine("{0}\n{1}", e.Message, e.StackTrace);
             }
+            socket.Close();
             socket = null;
             if(OnDisconnect != null){
                 OnDisconnect(this);
@@ -279,7 +280,7 @@ public class Connection{
                 return -2;
             }
             json["PkgIdx"] = index;
-            json["PkgDt"] = new DateTime(n).ToString("yyyy-MM-dd HH:mm:ss");
+            json["PkgDt"] = DateTime.FromBinary(n).ToString("yyyy-MM-dd HH:mm:ss");
             return index;
         }catch(Exception e){
             Console.WriteLine("CheckSignException.{0}\n{1}", e.Message, e.StackTrace);
