@@ -7,7 +7,7 @@ using ICSharpCode.SharpZipLib.GZip;
 
 namespace MMONetworkFrame{
 /// <summary>
-/// Resolves host and port, then opens an IPv4 TCP socket and hands it to Connection to start
+/// Resolves host and port, then opens a TCP socket and hands it to Connection to start
 /// receiving.
 /// </summary>
 public class TcpClient:Connection{
@@ -40,12 +40,11 @@ public class TcpClient:Connection{
 
     public virtual bool Connect(){
         try{
-            // Takes the first resolved address; because the socket is InterNetwork, an IPv6 first
-            // result makes the connect fail.
+            // Takes the first resolved address; the socket is created with that address's family.
             IPAddress ip = Dns.GetHostAddresses(serverIpAddress)[0];
             IPEndPoint endpoint = new IPEndPoint(ip, svrPort);
             Console.WriteLine("server: {0}", endpoint.ToString());
-            this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            this.socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             this.socket.Connect(endpoint);
             AttachSocket(socket);
         }catch(Exception e){
