@@ -1371,8 +1371,18 @@ public class MapMonitor : MonitorBase
             GameObject go = FindVisualObj(obj_name);
             if (go != null)
             {
-                go.AddComponent<MapObjMonitor>().SetEntity(obj);
-                go.AddComponent<EntityMoveMonitor>().SetEntity(obj);
+                MapObjMonitor mom = go.GetComponent<MapObjMonitor>();
+                if (mom == null)
+                {
+                    mom = go.AddComponent<MapObjMonitor>();
+                }
+                mom.SetEntity(obj);
+                EntityMoveMonitor emm = go.GetComponent<EntityMoveMonitor>();
+                if (emm == null)
+                {
+                    emm = go.AddComponent<EntityMoveMonitor>();
+                }
+                emm.SetEntity(obj);
             }
             else
             {
