@@ -59,6 +59,7 @@ public class OfferItem : MonoBehaviour
         sprItem.atlas = ResMgr.atlasItem1;
       else
         sprItem.atlas = ResMgr.atlasItem;
+      sprItem.enabled = true;
       sprPet.enabled = false;
       sprShiny.enabled = false;
       labHideSpecAttr.text = string.Empty;
