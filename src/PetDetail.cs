@@ -232,7 +232,9 @@ public class PetDetail : MonitorBase
 	void OnTapShine()
 	{
 		curPet.sg = 1 - curPet.sg;
-		SetPet(curPet);
+		PetData pet = curPet;
+		curPet = null;
+		SetPet(pet, showSkills);
 	}
 
 	void OnTapPetSex()
@@ -240,7 +242,9 @@ public class PetDetail : MonitorBase
 		if (curPet.info.non_sex == 0)
 		{
 			curPet.sex = 1 - curPet.sex;
-			SetPet(curPet);
+			PetData pet = curPet;
+			curPet = null;
+			SetPet(pet, showSkills);
 		}
 	}
 
