@@ -92,7 +92,7 @@ public class PrefabPvpTeam : MonoBehaviour
                 
             } else
             {
-                idx = 1 + teamId % (colors.Length);
+                idx = 1 + (teamId - 1) % (colors.Length - 1);
                 bg.color = colors[idx];
             }
             btnLock.gameObject.SetActive(false);
