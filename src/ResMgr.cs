@@ -902,7 +902,7 @@ public class ResMgr : MonoBehaviour
         var uwr = new UnityWebRequest(remotePath + "filelist.json");
         uwr.method = UnityWebRequest.kHttpVerbGET;
         string resultFile = resPath + "filelist.json";
-        var dh = new DownloadHandlerFile(resultFile);
+        var dh = new DownloadHandlerFile(resultFile + ".tmp");
         dh.removeFileOnAbort = true;
         uwr.downloadHandler = dh;
         yield return uwr.SendWebRequest();
@@ -910,9 +910,12 @@ public class ResMgr : MonoBehaviour
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             if (UnityEngine.Application.isEditor) Debug.Log(uwr.error);
+            File.Delete(resultFile + ".tmp");
         }
         else
         {
+            File.Copy(resultFile + ".tmp", resultFile, true);
+            File.Delete(resultFile + ".tmp");
             if (UnityEngine.Application.isEditor) Debug.Log("Download saved to: " + resultFile);
             SetVerResLocal(ServerListMgr.instance.res_ver);
         }
@@ -938,6 +941,7 @@ public class ResMgr : MonoBehaviour
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             if (UnityEngine.Application.isEditor) Debug.Log(uwr.error);
+            File.Delete(resultFile);
         }
         else
         {
@@ -1273,6 +1277,7 @@ public class ResMgr : MonoBehaviour
             if (uwr.isNetworkError || uwr.isHttpError)
             {
                 if (UnityEngine.Application.isEditor) Debug.Log(uwr.error);
+                File.Delete(resultFile);
             }
             else
             {
