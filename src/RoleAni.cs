@@ -19,6 +19,7 @@ public class RoleAni : MonoBehaviour {
     public GameObject goPartsRoot;
     RoleProxy owner;
 	bool bLoadingParts;
+    bool bVisualPending;
     bool bWingsVisible;
     Color hairColor = new Color(1f,1f,1f);
     static float[] frameTimeOf = null;
@@ -31,6 +32,9 @@ public class RoleAni : MonoBehaviour {
     }
 
     void OnRoleVisualChanged() {
+        if (bLoadingParts) {
+            bVisualPending = true;
+        }
         StartCoroutine (CreateRoleParts());
     }
 
@@ -113,12 +117,13 @@ public class RoleAni : MonoBehaviour {
                 srThis.gameObject.SetActive (false);
             }
             string zitai = "walk1";
-            if (owner.move.ride == 0) {
+            int loadingRide = owner.move.ride;
+            if (loadingRide == 0) {
                 zitai = "walk1";
                 goBodyParts.transform.localPosition = Vector3.zero;
                 goRideParts.transform.localPosition = Vector3.zero;
             } else {
-                ItemInfo rideItem = ItemInfo.GetInfo (owner.move.ride);
+                ItemInfo rideItem = ItemInfo.GetInfo (loadingRide);
                 int rideRes = rideItem.id;
                 // A nonzero sec replaces the id as the ride resource.
                 if (rideItem.sec > 0) {
@@ -158,7 +163,7 @@ public class RoleAni : MonoBehaviour {
             }
             // rideState is set only after the ride parts have loaded. Until then Update sees the
             // mismatch and calls again, but those calls are dropped.
-            rideState = owner.move.ride;
+            rideState = loadingRide;
             faceDir = owner.move.faceDir;
 
             string suffix = "_";
@@ -230,6 +235,10 @@ public class RoleAni : MonoBehaviour {
                 }
             }
             bLoadingParts = false;
+            if (bVisualPending) {
+                bVisualPending = false;
+                StartCoroutine (CreateRoleParts ());
+            }
         }
     }
 
@@ -279,11 +288,11 @@ public class RoleAni : MonoBehaviour {
     }
 	
 	void Update () {
-        AdjustRenderOrder ();
-
         if (owner == null) {
             return;
         }
+
+        AdjustRenderOrder ();
 
         if (rideState != owner.move.ride) {
             StartCoroutine (CreateRoleParts ());
