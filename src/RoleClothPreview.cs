@@ -395,6 +395,10 @@ public class RoleClothPreview : MonoBehaviour
                         parts[(int)RolePart.Wing].gameObject.SetActive(false);
                         parts[(int)RolePart.WingFront].gameObject.SetActive(false);
                     }
+                    if (cif.nh > 0)
+                    {
+                        parts[(int)RolePart.Hair].gameObject.SetActive(false);
+                    }
                 }
             }
         }
@@ -475,7 +479,7 @@ public class RoleClothPreview : MonoBehaviour
         sprNameTag.transform.localPosition = Vector3.zero;
         // Centres the name between unequal left and right borders; a bottom border also moves it
         // toward the body area of the sprite.
-        labName.transform.localPosition = new Vector3((spData.borderLeft - spData.borderRight) / 2 + offX, (spData.borderBottom > 0 ? spData.borderBottom - spData.height / 2 : 0));
+        labName.transform.localPosition = new Vector3((spData.borderLeft - spData.borderRight) / 2 + offX, (spData.borderBottom > 0 ? spData.borderBottom - spData.height / 2 : 0) + offY);
     }
     public void RefreshBubble()
     {
@@ -484,6 +488,7 @@ public class RoleClothPreview : MonoBehaviour
         int offX = 0;
         int offY = -2;
         string bubble = "0";
+        sprBubble.transform.parent.gameObject.SetActive(true);
         if (visual.bubble > 0)
         {
             BubbleInfo nti = BubbleInfo.GetInfo(visual.bubble);
