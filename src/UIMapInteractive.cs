@@ -218,6 +218,10 @@ public class UIMapInteractive : MonoBehaviour {
 				}
 			}
 		}
+		if (shouldHide) {
+			fot = FacedObjType.Nothing;
+			TweenHide();
+		}
 	}
 
 	void TweenShow() {
