@@ -4,7 +4,7 @@ namespace Game.Tests
 {
 	// The bag's count of an item follows the server's ItemData down to nothing. The server's
 	// ShowShop opens the NPC shop; a row tapped twice asks how many, and the confirmed count goes
-	// to the server as Buy. The count stops where the money runs out.
+	// to the server as Buy. The count stops before the money runs out.
 	public class ItemsAndShopTests
 	{
 		[Fact]
@@ -64,6 +64,14 @@ namespace Game.Tests
 				program.Run("tap Dlg/DlgHowManyToDo/btnAdd");
 				string screen = program.WaitFor("labDesc: Pocket Money不足");
 				Assert.Contains("labCnt: x1", screen);
+				// With 120 two cost 100 and three would cost 150.
+				int me = program.Server.FindAccount("shopper2").Serial;
+				program.Server.Send("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + me + ",\"id\":990001,\"dt\":0,\"cnt\":120}}");
+				program.WaitFor("labCurP: 120");
+				program.Run("tap Dlg/DlgHowManyToDo/btnAdd");
+				program.WaitFor("labCnt: x2");
+				program.Run("tap Dlg/DlgHowManyToDo/btnAdd");
+				Assert.Contains("labCnt: x2", Host.Commands.Show());
 			}
 		}
 	}
