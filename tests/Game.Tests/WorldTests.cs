@@ -3,7 +3,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The world jobs from the start: the server's dialogs, wild pets, reporting a role and the move
-	// pad (job 7), the world map and a second map (job 8), planting (25), fishing (26), GM commands (33).
+	// pad, the world map and a second map, planting, fishing, GM commands.
 	public class WorldTests
 	{
 		static TestProgram Start(string acc)
