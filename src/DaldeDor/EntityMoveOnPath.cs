@@ -54,14 +54,14 @@ namespace DaldeDor
 			// The direction flag is stored as 0 or 1 and read back as any non-zero value meaning
 			// forward.
 			jsonData["fw"] = ((!forward) ? 0 : 1);
-			LitJson.JsonData jsonData2 = new LitJson.JsonData();
-			jsonData2.SetJsonType(LitJson.JsonType.Array);
+			LitJson.JsonData pts = new LitJson.JsonData();
+			pts.SetJsonType(LitJson.JsonType.Array);
 			foreach (GridPos grid in gridList)
 			{
-				jsonData2.Add(grid.x);
-				jsonData2.Add(grid.y);
+				pts.Add(grid.x);
+				pts.Add(grid.y);
 			}
-			jsonData["pts"] = jsonData2;
+			jsonData["pts"] = pts;
 			return jsonData;
 		}
 
@@ -123,37 +123,37 @@ namespace DaldeDor
 			}
 			else
 			{
-				GridPos gridPos = gridList[gridList.Count - 1];
-				GridPos gridPos2 = new GridPos(xx, yy);
-				if (gridPos2 != gridPos)
+				GridPos last = gridList[gridList.Count - 1];
+				GridPos target = new GridPos(xx, yy);
+				if (target != last)
 				{
-					if (GridPos.Distance(gridPos, gridPos2) == 1)
+					if (GridPos.Distance(last, target) == 1)
 					{
-						gridList.Add(gridPos2);
+						gridList.Add(target);
 					}
 					else
 					{
-						int num = gridPos.y;
-						int num2 = gridPos.x;
-						while (num < gridPos2.y)
+						int y = last.y;
+						int x = last.x;
+						while (y < target.y)
 						{
-							num++;
-							gridList.Add(new GridPos(num2, num));
+							y++;
+							gridList.Add(new GridPos(x, y));
 						}
-						while (num > gridPos2.y)
+						while (y > target.y)
 						{
-							num--;
-							gridList.Add(new GridPos(num2, num));
+							y--;
+							gridList.Add(new GridPos(x, y));
 						}
-						while (num2 < gridPos2.x)
+						while (x < target.x)
 						{
-							num2++;
-							gridList.Add(new GridPos(num2, num));
+							x++;
+							gridList.Add(new GridPos(x, y));
 						}
-						while (num2 > gridPos2.x)
+						while (x > target.x)
 						{
-							num2--;
-							gridList.Add(new GridPos(num2, num));
+							x--;
+							gridList.Add(new GridPos(x, y));
 						}
 					}
 				}
