@@ -68,7 +68,7 @@ namespace DaldeDor
 
 		public GridPos GetFacedDistanceGrid(int distance)
 		{
-			return pos.grid.GetPosAt((int)move.faceDir, distance);
+			return pos.grid.GetPosAt(move.faceDir, distance);
 		}
 
 		public GridPos GetFollowGrid()
@@ -494,33 +494,33 @@ namespace DaldeDor
 			}
 			// Facing is worked out before any terrain checks, so the entity turns toward a blocked
 			// target even when it cannot move.
-			int num = GridPos.CalcFaceDir(pos.grid, gridTarget);
-			EWalkable zdAt = (EWalkable)myMap.info.GetZdAt(move.gridNext);
-			EWalkable zdAt2 = (EWalkable)myMap.info.GetZdAt(gridTarget);
-			if (zdAt2 == EWalkable.V1)
+			int newFaceDir = GridPos.CalcFaceDir(pos.grid, gridTarget);
+			EWalkable zdNext = (EWalkable)myMap.info.GetZdAt(move.gridNext);
+			EWalkable zdTarget = (EWalkable)myMap.info.GetZdAt(gridTarget);
+			if (zdTarget == EWalkable.V1)
 			{
 			}
-			else if (zdAt2 == zdAt || (int)zdAt2 == 0 || (int)zdAt == 0)
+			else if (zdTarget == zdNext || (int)zdTarget == 0 || (int)zdNext == 0)
 			{
 				if (myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
 				{
 					SetGridNextToTarget();
-					if ((int)zdAt == 0)
+					if ((int)zdNext == 0)
 					{
-						pos.h = (int)zdAt2;
+						pos.h = (int)zdTarget;
 					}
-					if (zdAt2 == EWalkable.V3 || zdAt2 == EWalkable.V5 || zdAt2 == EWalkable.V6 || zdAt2 == EWalkable.V14)
+					if (zdTarget == EWalkable.V3 || zdTarget == EWalkable.V5 || zdTarget == EWalkable.V6 || zdTarget == EWalkable.V14)
 					{
-						pos.h = (int)zdAt2;
+						pos.h = (int)zdTarget;
 					}
 				}
 			}
 			else
 			{
-				switch (zdAt2)
+				switch (zdTarget)
 				{
 				case EWalkable.V2:
-					if (pos.h == (int)zdAt2 && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
+					if (pos.h == (int)zdTarget && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
 					{
 						if (move.ride / 1000 != 562)
 						{
@@ -530,19 +530,19 @@ namespace DaldeDor
 					}
 					break;
 				case EWalkable.V3:
-					if (zdAt == EWalkable.V2)
+					if (zdNext == EWalkable.V2)
 					{
 						if (myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
 						{
 							SetGridNextToTarget();
-							pos.h = (int)zdAt2;
+							pos.h = (int)zdTarget;
 							ChangeRide(0);
 						}
 					}
-					else if (pos.h == (int)zdAt2 && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
+					else if (pos.h == (int)zdTarget && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
 					{
 						SetGridNextToTarget();
-						pos.h = (int)zdAt2;
+						pos.h = (int)zdTarget;
 					}
 					break;
 				case EWalkable.V4:
@@ -554,10 +554,10 @@ namespace DaldeDor
 				case EWalkable.V5:
 				case EWalkable.V6:
 				case EWalkable.V14:
-					if (pos.h == (int)zdAt2 && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
+					if (pos.h == (int)zdTarget && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
 					{
 						SetGridNextToTarget();
-						pos.h = (int)zdAt2;
+						pos.h = (int)zdTarget;
 					}
 					break;
 				case EWalkable.V7:
@@ -566,34 +566,34 @@ namespace DaldeDor
 				case EWalkable.V10:
 					if (move.moveAct == 0)
 					{
-						bool flag = false;
+						bool carried = false;
 						// For V7 to V10, moving in the allowed direction carries the entity one
 						// grid further. This happens only if the landing grid is zero or the same
 						// kind as the start, and moveAct 2 marks it.
-						if (zdAt2 == EWalkable.V7 && move.gridNext.y < gridTarget.y)
+						if (zdTarget == EWalkable.V7 && move.gridNext.y < gridTarget.y)
 						{
 							gridTarget.y++;
-							flag = true;
+							carried = true;
 						}
-						else if (zdAt2 == EWalkable.V8 && move.gridNext.y > gridTarget.y)
+						else if (zdTarget == EWalkable.V8 && move.gridNext.y > gridTarget.y)
 						{
 							gridTarget.y--;
-							flag = true;
+							carried = true;
 						}
-						else if (zdAt2 == EWalkable.V9 && move.gridNext.x < gridTarget.x)
+						else if (zdTarget == EWalkable.V9 && move.gridNext.x < gridTarget.x)
 						{
 							gridTarget.x++;
-							flag = true;
+							carried = true;
 						}
-						else if (zdAt2 == EWalkable.V10 && move.gridNext.x > gridTarget.x)
+						else if (zdTarget == EWalkable.V10 && move.gridNext.x > gridTarget.x)
 						{
 							gridTarget.x--;
-							flag = true;
+							carried = true;
 						}
-						if (flag)
+						if (carried)
 						{
-							zdAt2 = (EWalkable)myMap.info.GetZdAt(gridTarget);
-							if ((int)zdAt2 == 0 || zdAt2 == zdAt)
+							zdTarget = (EWalkable)myMap.info.GetZdAt(gridTarget);
+							if ((int)zdTarget == 0 || zdTarget == zdNext)
 							{
 								move.moveAct = 2;
 								SetGridNextToTarget();
@@ -622,13 +622,13 @@ namespace DaldeDor
 				}
 			}
 			// Clients are only told when the facing changed or a step actually began.
-			if (num != (int)move.faceDir || move.moving)
+			if (newFaceDir != move.faceDir || move.moving)
 			{
 				if (move.ride == 0 && id.eType == EntityType.Role)
 				{
 					ResetSpeed();
 				}
-				move.faceDir = num;
+				move.faceDir = newFaceDir;
 				OnMoveStateChanged();
 			}
 		}
