@@ -55,25 +55,25 @@ namespace DaldeDor
 			{
 				return;
 			}
-			int num = MyRandom.Rand(4);
+			int dir = MyRandom.Rand(4);
 			// Directions 0 to 3 map to up, right, down and left, matching the targets WantMove
 			// builds. A step is skipped only if the owner is already past the bound on that side,
 			// so it can end up to range plus one grids from the anchor.
-			if (num == 0)
+			if (dir == 0)
 			{
 				if (owner.pos.grid.y < initPos.y - range)
 				{
 					return;
 				}
 			}
-			else if (num == 1)
+			else if (dir == 1)
 			{
 				if (owner.pos.grid.x > initPos.x + range)
 				{
 					return;
 				}
 			}
-			else if (num == 2)
+			else if (dir == 2)
 			{
 				if (owner.pos.grid.y > initPos.y + range)
 				{
@@ -84,7 +84,7 @@ namespace DaldeDor
 			{
 				return;
 			}
-			owner.WantMove(num);
+			owner.WantMove(dir);
 		}
 
 		public override void OnEntityReachedGrid()

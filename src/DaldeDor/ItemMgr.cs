@@ -126,41 +126,41 @@ namespace DaldeDor
 
 		public int CountBerryType()
 		{
-			int num = 0;
+			int count = 0;
 			foreach (ItemData current in table.Values)
 			{
 				if (current.cnt > 0 && current.info.IsBerry())
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public int CountCarryType()
 		{
-			int num = 0;
+			int count = 0;
 			foreach (ItemData current in table.Values)
 			{
 				if (current.cnt > 0 && current.id >= 140000 && current.id < 150000)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public int CountRideType()
 		{
-			int num = 0;
+			int count = 0;
 			foreach (ItemData current in table.Values)
 			{
 				if (current.cnt > 0 && current.info.IsRide())
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public bool HasMegaEvoItem()
@@ -175,40 +175,40 @@ namespace DaldeDor
 		public bool CountItemTypesForMedal(PropMgr propMgr)
 		{
 			bool result = false;
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int carryCount = 0;
+			int berryCount = 0;
+			int rideCount = 0;
 			foreach (ItemData current in table.Values)
 			{
 				if (current.cnt > 0)
 				{
 					if (current.id >= 140000 && current.id < 150000)
 					{
-						num++;
+						carryCount++;
 					}
 					else if (current.info.IsRide())
 					{
-						num3++;
+						rideCount++;
 					}
 					else if (current.info.IsBerry())
 					{
-						num2++;
+						berryCount++;
 					}
 				}
 			}
-			if (num != propMgr.GetPropInt("carryitem"))
+			if (carryCount != propMgr.GetPropInt("carryitem"))
 			{
-				propMgr.SetProp("carryitem", num);
+				propMgr.SetProp("carryitem", carryCount);
 				result = true;
 			}
-			if (num2 != propMgr.GetPropInt("berryitem"))
+			if (berryCount != propMgr.GetPropInt("berryitem"))
 			{
-				propMgr.SetProp("berryitem", num2);
+				propMgr.SetProp("berryitem", berryCount);
 				result = true;
 			}
-			if (num3 != propMgr.GetPropInt("rideitem"))
+			if (rideCount != propMgr.GetPropInt("rideitem"))
 			{
-				propMgr.SetProp("rideitem", num3);
+				propMgr.SetProp("rideitem", rideCount);
 				result = true;
 			}
 			return result;
