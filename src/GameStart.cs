@@ -160,24 +160,24 @@ public class GameStart : MonoBehaviour {
 				
 				Debug.Log ("ConnectGameChannel " + UserBaseInfo.instance.channelService);
 		
-				bool flag = tcpClient.Connect();
-				Debug.Log ("connect " + (flag? "OK":"fail"));
-				if (!flag && !string.IsNullOrEmpty(UserBaseInfo.instance.service1)) {
+				bool connected = tcpClient.Connect();
+				Debug.Log ("connect " + (connected? "OK":"fail"));
+				if (!connected && !string.IsNullOrEmpty(UserBaseInfo.instance.service1)) {
 						Debug.Log ("Connect2");
 						UserBaseInfo.instance.myChannel = Convert.ToInt32(UserBaseInfo.instance.service1.Substring(UserBaseInfo.instance.service1.Length-2));
 
 						tcpClient.SetServerConnectString(UserBaseInfo.instance.service1);
-						flag = tcpClient.Connect();
+						connected = tcpClient.Connect();
 				}
-				if (!flag && !string.IsNullOrEmpty(UserBaseInfo.instance.service2)) {
+				if (!connected && !string.IsNullOrEmpty(UserBaseInfo.instance.service2)) {
 						Debug.Log ("Connect3");
 						UserBaseInfo.instance.myChannel = Convert.ToInt32(UserBaseInfo.instance.service2.Substring(UserBaseInfo.instance.service2.Length-2));
 
 						tcpClient.SetServerConnectString(UserBaseInfo.instance.service2);
-						flag = tcpClient.Connect();
+						connected = tcpClient.Connect();
 				}
 			
-				if (!flag) {
+				if (!connected) {
 						DlgBusy.Hide();
 						DlgMsg.Show (StrInfo.GetFormatVal("连接失败！"), 10f, DlgEnterGame.Show);
 				}else{

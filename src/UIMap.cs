@@ -24,7 +24,7 @@ public class UIMap : MonitorBase
 	private void OnSetTimeScale(WorldEvent oneEvent)
 	{
 		// The server sends a percentage: num 150 gives timeScale 1.5.
-		float scale = (float)oneEvent.GetJsonInt("num") / 100f;
+		float scale = oneEvent.GetJsonInt("num") / 100f;
 		Time.timeScale = scale;
 	}
 

@@ -36,10 +36,10 @@ public class UIViewport : MonoBehaviour
                 // bottomRight. On a 1334-wide screen, x 200 to 867 gives a width of 0.5.
                 Rect rect=new Rect(varA.x/Screen.width,varB.y/Screen.height,(varB.x-varA.x)/Screen.width,(varA.y-varB.y)/Screen.height);
                 // The ortho size follows the region height, so content keeps its scale.
-                float num=fullSize*rect.height;
+                float orthoSize=fullSize*rect.height;
 
                 if(rect!=mCam.rect)      mCam.rect=rect;
-                if(mCam.orthographicSize!=num)  mCam.orthographicSize=num;
+                if(mCam.orthographicSize!=orthoSize)  mCam.orthographicSize=orthoSize;
                 mCam.enabled=true;
             }
             else
