@@ -244,7 +244,7 @@ public class DlgMarketBid : MonitorBase
             labTime.text = Timer.AuctionTimeRemain(myAuc.dt);
             // A non-zero sts means the seller already withdrew or collected. That status takes
             // priority over the bidder messages.
-            if(myAuc.sts > 0)
+            if(myAuc.sts > BidState.bidding)
                 labImCurBidder.text = "商品已被撤回";
             else if (myAuc.buyer == WorldProxy.instance.mainRole.id.serial)
             {
@@ -274,7 +274,7 @@ public class DlgMarketBid : MonitorBase
                     || WorldProxy.instance.mainRoleSerial == myAuc.buyer));
             btnOK.gameObject.SetActive(myAuc.dt > Timer.TimestampNow()
                                         && WorldProxy.instance.mainRoleSerial != myAuc.uid
-                                        && myAuc.sts == 0);
+                                        && myAuc.sts == BidState.bidding);
             // The bid input is only shown while bidding is possible.
             inputMyPrice.transform.parent.gameObject.SetActive(btnOK.gameObject.activeInHierarchy);
             // The suggested bid is only filled in once, so the 30-second refreshes don't overwrite

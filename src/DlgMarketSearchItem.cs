@@ -94,7 +94,7 @@ public class DlgMarketSearchItem : MonitorBase
         // Bids whose time has passed or whose status is above zero never match, whatever the other
         // options are.
         if (bid.dt < Timer.SvrTimestampNow()) return false;         //时间过期啦
-        if (bid.sts > 0) return false;                              //该宠物已经被卖啦
+        if (bid.sts > BidState.bidding) return false;                              //该宠物已经被卖啦
         if (!string.IsNullOrEmpty(nameKey))
         {
             if (!bid.GetName().Contains(nameKey)) return false;     //名称不符合

@@ -160,7 +160,7 @@ public class DlgMarket_Buy : MonitorBase
                 {
                     // Keeps only lots that expire after now by the local clock, have sts 0 and
                     // match the tab's kind.
-                    if (d.dt > Timer.TimestampNow() && d.sts == 0 && d.IsPet())//没卖出去或没过期
+                    if (d.dt > Timer.TimestampNow() && d.sts == BidState.bidding && d.IsPet())//没卖出去或没过期
                     {
                         aucList.Add(d);
                     }
@@ -182,7 +182,7 @@ public class DlgMarket_Buy : MonitorBase
                 }
                 foreach (BidData d in WorldProxy.instance.aucItemMgr.table.Values)
                 {
-                    if (d.dt > Timer.TimestampNow() && d.sts == 0 && d.IsItem())//没卖出去或没过期
+                    if (d.dt > Timer.TimestampNow() && d.sts == BidState.bidding && d.IsItem())//没卖出去或没过期
                     {
                         aucList.Add(d);
                     }

@@ -70,7 +70,7 @@ public class DlgMarket_Sell : MonitorBase
         for (int i = 0; WorldProxy.instance.mainRole.listSell!=null&& i < WorldProxy.instance.mainRole.listSell.Count; i++)
         {
             // Skips empty entries and lots whose sts is above 0.
-            if(WorldProxy.instance.mainRole.listSell[i] == null || WorldProxy.instance.mainRole.listSell[i].sts > 0)
+            if(WorldProxy.instance.mainRole.listSell[i] == null || WorldProxy.instance.mainRole.listSell[i].sts > BidState.bidding)
             {
                 continue; 
             }

@@ -142,7 +142,7 @@ public class FighterStateInfo : MonoBehaviour
             {
                 labTimeRound.text = fighter.myFight.GetSideRoundTimeStr(fighter.mySide);
                 // The per-round timer is visible only while myState is 1 or 3.
-                labTimeRound.transform.parent.gameObject.SetActive(fighter.myState == 1 || fighter.myState == 3);
+                labTimeRound.transform.parent.gameObject.SetActive(fighter.myState == FightAction.Wait || fighter.myState == FightAction.Change);
             }
             else
                 labTime.transform.parent.gameObject.SetActive(fighter.myFight.myFighterState != FighterState.fight_close_all);

@@ -70,7 +70,7 @@ public class MarketItem : MonoBehaviour
     }
     else if (myRes != null && myAuc.buyer != WorldProxy.instance.mainRoleSerial)
       labMine.text = StrInfo.GetVal("[FF0000]竞标被超越");
-    else if (myAuc.sts > 0 && myAuc.dt > Timer.TimestampNow())
+    else if (myAuc.sts > BidState.bidding && myAuc.dt > Timer.TimestampNow())
       labMine.text = "卖家已撤回";
     else
       labMine.text = string.Empty;

@@ -454,8 +454,8 @@ namespace DaldeDor
         public int enemyFightSide;     //up side
         public FighterProxy myFighter;
 
-        public bool MyFighterWaitAction() { return myFighter != null && myFighter.myState == (int)FightAction.Wait; }
-        public bool MyFighterWaitSelPet() { return myFighter != null && myFighter.myState == (int)FightAction.Change; }
+        public bool MyFighterWaitAction() { return myFighter != null && myFighter.myState == FightAction.Wait; }
+        public bool MyFighterWaitSelPet() { return myFighter != null && myFighter.myState == FightAction.Change; }
 
         public void OnUpdate( int deltaMs) {
             stateMs += deltaMs;
