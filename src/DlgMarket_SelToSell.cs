@@ -220,7 +220,7 @@ public class DlgMarket_SelToSell : MonoBehaviour
         
         // The fee is price * MarketCostRate * (days + 3) / 4, in integer math. For example, price
         // 1000, rate 1 and 3 days give 1000*1*6/4 = 1500.
-        keepCost = Convert.ToInt32(price * ConstVal.GetVal("MarketCostRate", (int)1 ) 
+        keepCost = Convert.ToInt32(price * ConstVal.GetVal("MarketCostRate", 1 ) 
                                     * (4 + (days - 1)) / 4);
         if (pt == 990001)
             keepCost = keepCost / 1000;
