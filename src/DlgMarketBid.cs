@@ -283,8 +283,8 @@ public class DlgMarketBid : MonitorBase
             if (myPrice == 0)
             {
                 myPrice = myAuc.price + (myAuc.buyer == 0 ? 0 : myAuc.step);
+                inputMyPrice.value = myPrice.ToString();
             }
-            inputMyPrice.value = myPrice.ToString();
             inputMyPrice.GetComponent<BoxCollider2D>().enabled = true;
         }
         else

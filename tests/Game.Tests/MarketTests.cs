@@ -28,8 +28,9 @@ namespace Game.Tests
 					+ "\\\"pv2\\\":10,\\\"up2\\\":0,\\\"pv3\\\":10,\\\"up3\\\":0,\\\"pv4\\\":10,\\\"up4\\\":0,\\\"pv5\\\":10,\\\"up5\\\":0,\\\"sk0\\\":1,\\\"pp0\\\":20,\\\"pm0\\\":20,"
 					+ "\\\"isk0\\\":0,\\\"sk1\\\":0,\\\"pp1\\\":0,\\\"pm1\\\":0,\\\"isk1\\\":0,\\\"sk2\\\":0,\\\"pp2\\\":0,\\\"pm2\\\":0,\\\"isk2\\\":0,\\\"sk3\\\":0,\\\"pp3\\\":0,"
 					+ "\\\"pm3\\\":0,\\\"isk3\\\":0}";
-				program.Server.Send("{\"proto\":\"AucPetMgr\",\"data\":[{\"guid\":\"auc-2\",\"uid\":20002,\"uname\":\"Ash\",\"pt\":990002,\"price0\":800,\"price\":800,"
-					+ "\"dt\":1897000000,\"step\":100,\"t\":0,\"data\":\"" + pet + "\",\"buyer\":0,\"bname\":\"\",\"tax\":20,\"sts\":0,\"bts\":0}]}");
+				string auc = "{\"guid\":\"auc-2\",\"uid\":20002,\"uname\":\"Ash\",\"pt\":990002,\"price0\":800,\"price\":800,"
+					+ "\"dt\":1897000000,\"step\":100,\"t\":0,\"data\":\"" + pet + "\",\"buyer\":0,\"bname\":\"\",\"tax\":20,\"sts\":0,\"bts\":0}";
+				program.Server.Send("{\"proto\":\"AucPetMgr\",\"data\":[" + auc + "]}");
 				program.WaitFor("goBuy/listItem/auc-2/labCnt: Lv.10 个体值60");
 
 				program.Run("tap Dlg/DlgMarket/goBuy/btnSearch");
@@ -38,7 +39,11 @@ namespace Game.Tests
 				program.WaitFor("goSearch/listItem/auc-2/labName: Emberpup");
 				program.Run("tap Dlg/DlgMarket/goSearch/listItem/auc-2/btnTap");
 				program.WaitFor("input  Dlg/DlgMarketBid/goMyPrice/inputMyPrice = \"800\"");
-				program.Run("type Dlg/DlgMarketBid/goMyPrice/inputMyPrice 900", "tap Dlg/DlgMarketBid/btnOK");
+				program.Run("type Dlg/DlgMarketBid/goMyPrice/inputMyPrice 900");
+				// The periodic refresh (here with one bid counted) keeps the typed amount.
+				program.Server.Send("{\"proto\":\"RefreshBid\",\"bid\":" + auc.Replace("\"t\":0", "\"t\":1") + "}");
+				program.WaitFor("labBidTimes: 1");
+				program.Run("tap Dlg/DlgMarketBid/btnOK");
 				program.WaitFor("确定要以900Diamonds / 竞标Emberpup吗？");
 				int count = program.Server.Received.Count;
 				program.Run("tap Dlg/DlgConfirm/btnOK");
