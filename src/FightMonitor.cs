@@ -98,9 +98,9 @@ public class FightMonitor : MonitorBase
         fightSeParent = GameObject.Find("fightSeParent");
         if (fight != null)
         {
-            StartCoroutine(RefreshField());
             texPt0.enabled = false;
             texPt1.enabled = false;
+            StartCoroutine(RefreshField());
         }
         // Runs even when fight is null, so a monitor that reaches Start without a fight throws
         // here; Awake destroys the object when no fight source exists.
