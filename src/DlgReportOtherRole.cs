@@ -64,6 +64,6 @@ public class DlgReportOtherRole : MonoBehaviour
 
     public static void Show()
     {
-        DlgUtil.ShowDlg("DlgReportOhterRole");
+        DlgUtil.ShowDlg("Dlg/DlgReportOtherRole");
     }
 }
