@@ -79,9 +79,7 @@ public class UIMapInteractive : MonoBehaviour {
 				MainRoleCtrl.cs.WantCastSkill(skillId);
 				break;
 			case 9909:	// 冲浪
-				// The surf option casts skill 148 instead of passing its own id, unlike the climb
-				// option above it.
-				MainRoleCtrl.cs.WantCastSkill(148);
+				MainRoleCtrl.cs.WantCastSkill(skillId);
 				break;
 			case 9910:	// 钓鱼
 				if (fot == FacedObjType.DiffTile) {
