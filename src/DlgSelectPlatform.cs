@@ -25,11 +25,11 @@ public class DlgSelectPlatform : MonoBehaviour
 
         if (name == "alpha")
         {
-            GameStart.baseUrl = "http://alpha.gameserver.example";
+            GameStart.baseUrl = "https://alpha.gameserver.example";
         }
         else if (name == "pfo")
         {
-            GameStart.baseUrl = "http://acc.gameserver.example";
+            GameStart.baseUrl = "https://acc.gameserver.example";
         }
 
         Destroy(gameObject);

@@ -9,7 +9,7 @@ public class GameStart : MonoBehaviour {
 		public static GameStart cs;
 		public UILabel labVer;
 
-		public static string baseUrl = "http://acc.game-portal.example";
+		public static string baseUrl = "https://acc.game-portal.example";
 		public static string pt = "pfo";
 		public static string news = string.Empty;
 		public static MMONetworkFrame.MMOClient tcpClient = null;

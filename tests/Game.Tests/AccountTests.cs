@@ -91,7 +91,7 @@ namespace Game.Tests
 				program.Run("type Dlg/DlgLogin/inputName wantalpha", "tap Dlg/DlgLogin/btnSelPt");
 				program.WaitFor("Dlg/DlgSelectPlatform/pfo");
 				program.Run("tap Dlg/DlgSelectPlatform/alpha");
-				Assert.Equal("http://alpha.gameserver.example", GameStart.baseUrl);
+				Assert.Equal("https://alpha.gameserver.example", GameStart.baseUrl);
 			}
 		}
 
